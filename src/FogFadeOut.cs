@@ -1,0 +1,71 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+
+[RequireComponent(typeof(AudioSource))]
+[AddComponentMenu("Events/Fog Fadeout")]
+public class FogFadeOut : MonoBehaviour {
+
+
+    public AnimationCurve fogStartDistance;
+    public AnimationCurve soundVolume;
+    public AnimationCurve soundPitch;
+    private GlobalFog fog;
+
+    void Start() {
+        fog = Camera.main.GetComponent<GlobalFog>();
+    }
+
+    private void Event(object o) {
+        End();
+    }
+
+    public IEnumerator Fadeout() {
+
+        float timer = 0F;
+
+        // Runs for as long as the curve lasts, so the last key's time sets how long the fade
+        // takes.
+        while (timer < fogStartDistance.length) { // while the fog is still bigger than it should be
+
+            // Density is fixed at 0.2 on every frame of the fade.
+            fog.globalDensity = .2F;
+
+            fog.startDistance = fogStartDistance.Evaluate(timer); // display it correctly
+            audio.volume = soundVolume.Evaluate(timer);
+            audio.pitch = soundPitch.Evaluate(timer);
+
+            timer += Time.deltaTime; // progress the fog up
+            yield return 0;
+        }
+
+        End();
+
+
+    }
+
+    public void End() {
+        FPSWalker npwalk = Helper.OBJECTS_PlayerBody.GetComponent<FPSWalker>(); // get the new man player script
+        npwalk.enabled = true; // told it to move
+
+        PlayerPhysics nw = Helper.COMPONENTS_PlayerPhysics; // find the new manphsyics
+        nw.rigidbody.constraints = RigidbodyConstraints.FreezeRotation; // freeze the rotation in case he just did
+
+        foreach (Transform t in nw.GetComponentsInChildren<Transform>()) { // go through each of my pieces
+            // Straightens every child, the body included, before the body rotation is set below.
+            t.rotation = Quaternion.identity; // make sure they are straight
+        }
+
+		// The body faces 90 degrees about the vertical axis; lockBodyRotation then holds it there.
+		nw.rigidbody.rotation = Quaternion.Euler(0,90,0); // baws head straight
+		
+		nw.lockBodyRotation = true;
+		nw.SetupStart();
+
+
+    }
+
+
+
+}
