@@ -195,6 +195,8 @@ public class DragRigidbody : MonoBehaviour {
 			StartCoroutine (LiftObject());
 		} else if(grabbedObject.mass <= maxDragMass) {
 			StartCoroutine (DragObject());
+		} else {
+			StartCoroutine (HoldObject());
 		}
 	}
 

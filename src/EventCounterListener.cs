@@ -90,7 +90,7 @@ public abstract class EventCounterListener : MonoBehaviour {
 			// Once this is set, later counts and uncounts are ignored and the event never fires
 			// again.
 			finished = true;
-			SendMessage("Event");
+			Finished();
 		}
 	}
 }

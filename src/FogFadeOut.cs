@@ -18,7 +18,7 @@ public class FogFadeOut : MonoBehaviour {
     }
 
     private void Event(object o) {
-        End();
+        StartCoroutine(Fadeout());
     }
 
     public IEnumerator Fadeout() {

@@ -35,7 +35,7 @@ public class Haunted : MonoBehaviour {
 
 	private static float auraSpeed = 0.5f;
 	private static float auraUnspeed = 1f;//how fast the light diminishes
-	private static float auraMax;
+	private static float auraMax = 1;
 	// Use this for initialization
 	void Start () 
 	{

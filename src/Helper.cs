@@ -7,7 +7,7 @@ using UnityEngine;
 public static class Helper {//simple static class for retriving and referencing special objects and components at runtime
     #region Objects
 
-    public static GameObject OBJECTS_PlayerHead;
+    public static readonly GameObject OBJECTS_PlayerHead = GameObject.Find("Player/Player head");
     /// <summary>
     /// Resolved once by scene path on first use of Helper. Null if the object is absent at that
     /// moment.
@@ -69,7 +69,7 @@ public static class Helper {//simple static class for retriving and referencing 
         return r.mass * vel * vel * 0.5f;
     }
 
-    public static SoundPrefab.Materials FindColliderMaterial(Rigidbody grabbedObject) {
+    public static SoundPrefab.Materials FindColliderMaterial(this Rigidbody grabbedObject) {
         // The body's own collider comes first, then the first collider in its children, else None.
         if (grabbedObject.collider != null) {
             return SFXMaster.MaterialPhysicsToSound(grabbedObject.collider.sharedMaterial);

@@ -16,9 +16,10 @@ public static class SFXMaster {
 
     private static Dictionary<string, SoundPrefab.Materials> materialNames;
 
-    public static void Create(AudioClip sound, Vector3 pos, float volume, float pitch)
+    public static void Create(AudioClip sound, Vector3 pos, float volume = 1, float pitch = 1)
     {
         GameObject soundPlayer = new GameObject("SoundEffect");
+        soundPlayer.transform.position = pos;
         soundPlayer.AddComponent<AudioSource>();
         soundPlayer.audio.volume = volume;
         soundPlayer.audio.clip = sound;
