@@ -1,0 +1,206 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class PoltergeistTests : RigTest
+{
+    static Poltergeist Ghost { get { return Helper.COMPONENTS_Poltergeist; } }
+
+    static AnimationCurve Line(float from, float to)
+    {
+        return new AnimationCurve(new Keyframe(0, from), new Keyframe(1, to));
+    }
+
+    [Fact]
+    public void J36_AngerRisesWithMistakesAndErupts()
+    {
+        Recorder recorder = RigTest.Ghost.AddComponent<Recorder>();
+        Haunted mirror = Make("Mirror", new Vector3(0, 1, 40)).AddComponent<Haunted>();
+        Ghost.secondsToEruption = 1;
+        Ghost.angerShader = Line(0, 1);
+        Step();
+        Ghost.ReportMistake(2, mirror.transform);
+        Step(10);
+        Assert.InRange(Ghost.anger, 0.35f, 0.45f);
+        Assert.InRange(Head.GetComponent<Vignetting>().intensity, 0.2f, 0.25f);
+        Assert.InRange(Head.GetComponent<GlobalFog>().startDistance, 3.9f, 3.95f);
+        Step(20);
+        Assert.Equal(new List<object> { Ghost }, recorder.events);
+        Assert.Equal(0, Ghost.anger + Ghost.increasePower);
+        Assert.False(mirror.enabled);
+        Ghost.secondsToEruption = 30;
+        Object.DestroyImmediate(recorder);
+    }
+
+    [Fact]
+    public void AngerCoolsOnlyWhenEveryMistakeIsForgivenAndAngryActionsRun()
+    {
+        Ghost.coolSpeed = 1;
+        Ghost.bumpItem.maxLevel = 1;
+        Ghost.angerBumpPower = Line(100, 100);
+        Ghost.angerFlickerChance = Line(1, 1);
+        Ghost.angerActionRate = Line(0.1f, 0.1f);
+        GameObject vase = Prop("Vase", new Vector3(0, 1.6f, 3));
+        vase.AddComponent<MeshRenderer>();
+        vase.AddComponent<Item>();
+        Make("Curtain", new Vector3(0.5f, 1.6f, 3)).AddComponent<InteractiveCloth>().gameObject.AddComponent<MeshRenderer>();
+        LightSwitch lamp = Make("Lamp", new Vector3(1, 1, 1)).AddComponent<LightSwitch>();
+        lamp.flicker = Line(1, 1);
+        Step();
+        Ghost.ReportMistake(1, vase.transform);
+        Ghost.ReportMistake(0.5f, vase.transform);
+        Ghost.ForgiveMistake(1, vase.transform);
+        Step(10);
+        Assert.True(lamp.flickering);
+        Assert.True(vase.rigidbody.velocity.y > 0);
+        Assert.True(Ghost.anger > 0);
+        Ghost.ForgiveMistake(0.5f, vase.transform);
+        Ghost.anger = 0.5f;
+        Step(5);
+        Assert.Equal(0.4f, Ghost.anger, 3);
+        Ghost.bumpItem.maxLevel = Ghost.coolSpeed = 0;
+        Ghost.angerFlickerChance = new AnimationCurve();
+    }
+
+    [Fact]
+    public void TidyUpPutsUnseenItemsHomeAndRandomActionFlipsALight()
+    {
+        GameObject chair = Prop("Chair", new Vector3(0, 1, -5));
+        Item item = chair.AddComponent<Item>();
+        Step();
+        chair.transform.position = new Vector3(2, 1, -5);
+        Ghost.availableItems.Add(item);
+        Step(20);
+        Ghost.availableItems.Clear();
+        Assert.Equal(new Vector3(0, 1, -5), chair.transform.position);
+
+        LightSwitch lamp = Make("Lamp").AddComponent<LightSwitch>();
+        lamp.lights.Add(lamp.gameObject.AddComponent<Light>());
+        Ghost.flipLight.maxLevel = 1;
+        Ghost.anger = 0.5f;
+        Ghost.RandomAction();
+        Assert.Same(Ghost.flipLight, Ghost.chosenAction);
+        Assert.False(lamp.lights[0].enabled);
+        Ghost.flipLight.maxLevel = 0;
+    }
+
+    [Fact]
+    public void J37_HauntedReportsWhileCloseGlowsAndForgivesWhenCalm()
+    {
+        Haunted doll = Make("Doll", new Vector3(0, 1, 2)).AddComponent<Haunted>();
+        doll.reactsToBeingClose = true;
+        doll.radius = 3;
+        doll.angerMultiplier = 2;
+        Step(5);
+        Assert.Equal(2, Ghost.increasePower);
+        Assert.Equal(new List<Transform> { doll.transform }, Ghost.angryParts);
+        Assert.InRange(doll.light.intensity, 0.04f, 0.06f);
+        doll.transform.position = new Vector3(0, 1, 20);
+        Step();
+        Assert.Equal(0, Ghost.increasePower);
+        Assert.Empty(Ghost.angryParts);
+        Assert.InRange(doll.light.intensity, 0.02f, 0.04f);
+    }
+
+    [Fact]
+    public void HauntedReactsToBeingSeenHeldMovedFarOrNearItsOtherThing()
+    {
+        foreach (string reaction in new[] { "seen", "held", "moved", "far", "other" })
+        {
+            GameObject thing = Prop("Thing", new Vector3(0, 1.6f, 0.8f));
+            thing.AddComponent<MeshRenderer>().enabled = reaction == "seen";
+            Haunted haunted = thing.AddComponent<Haunted>();
+            haunted.reactsToBeingSeen = true;
+            haunted.reactsToBeingHeld = reaction == "held";
+            haunted.reactsToBeingMoved = reaction == "moved";
+            haunted.reactsToBeingClose = haunted.closeReverse = reaction == "far";
+            haunted.reactsToOtherThing = reaction == "other";
+            haunted.otherThing = Prop("Other", new Vector3(0, 1.6f, 1)).AddComponent<Item>();
+            haunted.otherThingRadius = 1;
+            if (reaction == "moved") thing.rigidbody.velocity = Vector3.one;
+            Input.SetButton("PickUp", reaction == "held");
+            Step(2);
+            Assert.Equal(1, Ghost.increasePower);
+            if (reaction == "other") Assert.True(haunted.otherThing.light.intensity > 0);
+            Input.SetButton("PickUp", false);
+            Object.DestroyImmediate(haunted);
+            Ghost.ForgiveMistake(1, thing.transform);
+            Object.DestroyImmediate(thing);
+            Step();
+        }
+    }
+
+    [Fact]
+    public void J38_LiftsRaiseBodiesInsideTheirTrigger()
+    {
+        var lift = Make("Lift", new Vector3(0, 5, 0)).AddComponent<PoltergeistLift>();
+        lift.liftPower = 10;
+        lift.liftBalanced = true;
+        GameObject low = Prop("Low", new Vector3(0, 3, 0)), high = Prop("High", new Vector3(0, 6, 0));
+        lift.SendMessage("OnTriggerStay", low.collider);
+        lift.SendMessage("OnTriggerStay", high.collider);
+        Assert.Equal(new Vector3(0, 0.4f, 0), low.rigidbody.velocity);
+        Assert.Equal(Vector3.zero, high.rigidbody.velocity);
+        lift.liftBalanced = false;
+        low.transform.position = new Vector3(0.5f, 3, 0);
+        lift.SendMessage("OnTriggerStay", low.collider);
+        Assert.True(low.rigidbody.velocity.y > 0.4f && low.rigidbody.angularVelocity != Vector3.zero);
+
+        var hunter = Make("Hunter", new Vector3(0, 5, 0)).AddComponent<HunterColl>();
+        GameObject part = Make("Part", new Vector3(0, 2, 0), high.transform);
+        hunter.SendMessage("OnTriggerStay", part.AddComponent<BoxCollider>());
+        Assert.Equal(0.04f, high.rigidbody.velocity.y, 4);
+    }
+
+    static PoltergeistPossess Possess(GameObject start)
+    {
+        GameObject go = Make("Possession");
+        Make("Dummy", Vector3.zero, go.transform).AddComponent<MeshRenderer>();
+        var possess = go.AddComponent<PoltergeistPossess>();
+        possess.target = start;
+        possess.reach = 10;
+        possess.gradualSpeed = 200;
+        possess.racketStrength = 2;
+        possess.preference = PoltergeistPossess.Preference.InteractOnly;
+        return possess;
+    }
+
+    [Fact]
+    public void J39_PossessionMovesBetweenPropsAndRackets()
+    {
+        GameObject a = Make("A", new Vector3(0, 1, 5)), b = Make("B", new Vector3(3, 1, 5));
+        a.tag = b.tag = "PoltergeistPossess";
+        Recorder atA = a.AddComponent<Recorder>(), atB = b.AddComponent<Recorder>();
+        PoltergeistPossess possess = Possess(a);
+        Step(2);
+        Assert.Equal(b.transform.position, possess.transform.position);
+        Assert.Equal(new List<object> { -1 }, atB.events);
+        Step(2);
+        Assert.Equal(new List<object> { -1 }, atA.events);
+        Assert.False(possess.GetComponentInChildren<MeshRenderer>().enabled);
+
+        GameObject cup = Prop("Cup", new Vector3(0, 1, 8));
+        possess.useLifeline = true;
+        possess.lifelineTarget = cup;
+        possess.racketVSPlayerFreq = 1;
+        possess.reach = 1;
+        Step(3);
+        Assert.Equal(new Vector3(0, 0, -2), cup.rigidbody.velocity);
+    }
+
+    [Fact]
+    public void PossessionJumpsAtOnceAfterItsCooldowns()
+    {
+        GameObject a = Make("A", new Vector3(0, 1, 5)), b = Make("B", new Vector3(4, 1, 5));
+        a.tag = b.tag = "PoltergeistPossess";
+        PoltergeistPossess possess = Possess(a);
+        possess.immediateMovement = true;
+        possess.immediateInitCD = 0.02f;
+        possess.immediateDistCD = 0.01f;
+        Step();
+        Assert.Same(b, possess.target);
+        Assert.Equal(a.transform.position, possess.transform.position);
+        Step();
+        Assert.Equal(b.transform.position, possess.transform.position);
+    }
+}
