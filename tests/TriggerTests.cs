@@ -143,14 +143,15 @@ public class TriggerTests : RigTest
         group.stateMembers = new List<string> { "Count", "Lit" };
         holder.stateGroups.Add(group);
         var setter = holder.gameObject.AddComponent<StateSetter>();
-        setter.state = "Count";
+        setter.state = "Lit";
         setter.value = 4;
         var change = holder.gameObject.AddComponent<StateChange>();
-        change.state = "Lit";
+        change.state = "Count";
         change.value = 5;
         Step();
+        holder.SetValue("Count", 2);
         holder.SendMessage("Event", null);
-        Assert.Equal(4, holder.GetValue("Count"));
+        Assert.Equal(7, holder.GetValue("Count"));
         Assert.Equal(1, holder.GetValue("Lit"));
         Assert.Contains("There is no state: Nothing", Logged(() => Assert.Equal(0, holder.GetValue("Nothing"))));
         holder.SetGroupValue("All", 7);
