@@ -185,10 +185,8 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random generator = new System.Random(0);
+        private static readonly System.Random generator = new System.Random(0);
 
-        // The host may set the seed.
-        public static int seed { set { generator = new System.Random(value); } }
         public static float value { get { return (float)generator.NextDouble(); } }
         public static float Range(float min, float max) { return min + (max - min) * value; }
         public static int Range(int min, int max) { return max <= min ? min : generator.Next(min, max); }

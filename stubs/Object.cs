@@ -292,7 +292,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() where T : Component { return gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-        public Component GetComponent(string type) { return gameObject.GetComponent(type); }
         public T GetComponentInChildren<T>() where T : Component { return gameObject.GetComponentInChildren<T>(); }
         public Component GetComponentInChildren(Type type) { return gameObject.GetComponentInChildren(type); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return gameObject.GetComponentsInChildren<T>(includeInactive); }
@@ -349,8 +348,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName, object value = null)
         {
             MethodInfo m = Engine.Find(GetType(), methodName, value);
-            var routine = (System.Collections.IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
-            return Engine.Start(this, routine, methodName);
+            return Engine.Start(this, (System.Collections.IEnumerator)Engine.Invoke(this, m, value), methodName);
         }
 
         public void StopCoroutine(string methodName) { Engine.coroutines.RemoveAll(c => c.owner == this && c.name == methodName); }

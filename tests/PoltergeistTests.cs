@@ -4,7 +4,7 @@ using Xunit;
 
 public class PoltergeistTests : RigTest
 {
-    static Poltergeist Ghost { get { return Helper.COMPONENTS_Poltergeist; } }
+    static Poltergeist Rosalie { get { return Helper.COMPONENTS_Poltergeist; } }
 
     static AnimationCurve Line(float from, float to)
     {
@@ -14,32 +14,32 @@ public class PoltergeistTests : RigTest
     [Fact]
     public void J36_AngerRisesWithMistakesAndErupts()
     {
-        Recorder recorder = RigTest.Ghost.AddComponent<Recorder>();
+        Recorder recorder = Rosalie.gameObject.AddComponent<Recorder>();
         Haunted mirror = Make("Mirror", new Vector3(0, 1, 40)).AddComponent<Haunted>();
-        Ghost.secondsToEruption = 1;
-        Ghost.angerShader = Line(0, 1);
+        Rosalie.secondsToEruption = 1;
+        Rosalie.angerShader = Line(0, 1);
         Step();
-        Ghost.ReportMistake(2, mirror.transform);
+        Rosalie.ReportMistake(2, mirror.transform);
         Step(10);
-        Assert.InRange(Ghost.anger, 0.35f, 0.45f);
+        Assert.InRange(Rosalie.anger, 0.35f, 0.45f);
         Assert.InRange(Head.GetComponent<Vignetting>().intensity, 0.2f, 0.25f);
         Assert.InRange(Head.GetComponent<GlobalFog>().startDistance, 3.9f, 3.95f);
         Step(20);
-        Assert.Equal(new List<object> { Ghost }, recorder.events);
-        Assert.Equal(0, Ghost.anger + Ghost.increasePower);
+        Assert.Equal(new List<object> { Rosalie }, recorder.events);
+        Assert.Equal(0, Rosalie.anger + Rosalie.increasePower);
         Assert.False(mirror.enabled);
-        Ghost.secondsToEruption = 30;
+        Rosalie.secondsToEruption = 30;
         Object.DestroyImmediate(recorder);
     }
 
     [Fact]
     public void AngerCoolsOnlyWhenEveryMistakeIsForgivenAndAngryActionsRun()
     {
-        Ghost.coolSpeed = 1;
-        Ghost.bumpItem.maxLevel = 1;
-        Ghost.angerBumpPower = Line(100, 100);
-        Ghost.angerFlickerChance = Line(1, 1);
-        Ghost.angerActionRate = Line(0.1f, 0.1f);
+        Rosalie.coolSpeed = 1;
+        Rosalie.bumpItem.maxLevel = 1;
+        Rosalie.angerBumpPower = Line(100, 100);
+        Rosalie.angerFlickerChance = Line(1, 1);
+        Rosalie.angerActionRate = Line(0.1f, 0.1f);
         GameObject vase = Prop("Vase", new Vector3(0, 1.6f, 3));
         vase.AddComponent<MeshRenderer>();
         vase.AddComponent<Item>();
@@ -47,19 +47,19 @@ public class PoltergeistTests : RigTest
         LightSwitch lamp = Make("Lamp", new Vector3(1, 1, 1)).AddComponent<LightSwitch>();
         lamp.flicker = Line(1, 1);
         Step();
-        Ghost.ReportMistake(1, vase.transform);
-        Ghost.ReportMistake(0.5f, vase.transform);
-        Ghost.ForgiveMistake(1, vase.transform);
+        Rosalie.ReportMistake(1, vase.transform);
+        Rosalie.ReportMistake(0.5f, vase.transform);
+        Rosalie.ForgiveMistake(1, vase.transform);
         Step(10);
         Assert.True(lamp.flickering);
         Assert.True(vase.rigidbody.velocity.y > 0);
-        Assert.True(Ghost.anger > 0);
-        Ghost.ForgiveMistake(0.5f, vase.transform);
-        Ghost.anger = 0.5f;
+        Assert.True(Rosalie.anger > 0);
+        Rosalie.ForgiveMistake(0.5f, vase.transform);
+        Rosalie.anger = 0.5f;
         Step(5);
-        Assert.Equal(0.4f, Ghost.anger, 3);
-        Ghost.bumpItem.maxLevel = Ghost.coolSpeed = 0;
-        Ghost.angerFlickerChance = new AnimationCurve();
+        Assert.Equal(0.4f, Rosalie.anger, 3);
+        Rosalie.bumpItem.maxLevel = Rosalie.coolSpeed = 0;
+        Rosalie.angerFlickerChance = new AnimationCurve();
     }
 
     [Fact]
@@ -69,19 +69,19 @@ public class PoltergeistTests : RigTest
         Item item = chair.AddComponent<Item>();
         Step();
         chair.transform.position = new Vector3(2, 1, -5);
-        Ghost.availableItems.Add(item);
+        Rosalie.availableItems.Add(item);
         Step(20);
-        Ghost.availableItems.Clear();
+        Rosalie.availableItems.Clear();
         Assert.Equal(new Vector3(0, 1, -5), chair.transform.position);
 
         LightSwitch lamp = Make("Lamp").AddComponent<LightSwitch>();
         lamp.lights.Add(lamp.gameObject.AddComponent<Light>());
-        Ghost.flipLight.maxLevel = 1;
-        Ghost.anger = 0.5f;
-        Ghost.RandomAction();
-        Assert.Same(Ghost.flipLight, Ghost.chosenAction);
+        Rosalie.flipLight.maxLevel = 1;
+        Rosalie.anger = 0.5f;
+        Rosalie.RandomAction();
+        Assert.Same(Rosalie.flipLight, Rosalie.chosenAction);
         Assert.False(lamp.lights[0].enabled);
-        Ghost.flipLight.maxLevel = 0;
+        Rosalie.flipLight.maxLevel = 0;
     }
 
     [Fact]
@@ -92,13 +92,13 @@ public class PoltergeistTests : RigTest
         doll.radius = 3;
         doll.angerMultiplier = 2;
         Step(5);
-        Assert.Equal(2, Ghost.increasePower);
-        Assert.Equal(new List<Transform> { doll.transform }, Ghost.angryParts);
+        Assert.Equal(2, Rosalie.increasePower);
+        Assert.Equal(new List<Transform> { doll.transform }, Rosalie.angryParts);
         Assert.InRange(doll.light.intensity, 0.04f, 0.06f);
         doll.transform.position = new Vector3(0, 1, 20);
         Step();
-        Assert.Equal(0, Ghost.increasePower);
-        Assert.Empty(Ghost.angryParts);
+        Assert.Equal(0, Rosalie.increasePower);
+        Assert.Empty(Rosalie.angryParts);
         Assert.InRange(doll.light.intensity, 0.02f, 0.04f);
     }
 
@@ -120,11 +120,11 @@ public class PoltergeistTests : RigTest
             if (reaction == "moved") thing.rigidbody.velocity = Vector3.one;
             Input.SetButton("PickUp", reaction == "held");
             Step(2);
-            Assert.Equal(1, Ghost.increasePower);
+            Assert.Equal(1, Rosalie.increasePower);
             if (reaction == "other") Assert.True(haunted.otherThing.light.intensity > 0);
             Input.SetButton("PickUp", false);
             Object.DestroyImmediate(haunted);
-            Ghost.ForgiveMistake(1, thing.transform);
+            Rosalie.ForgiveMistake(1, thing.transform);
             Object.DestroyImmediate(thing);
             Step();
         }

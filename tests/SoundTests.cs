@@ -9,7 +9,7 @@ public class SoundTests : RigTest
 {
     static AudioSystem Audio { get { return Helper.COMPONENTS_AudioSystem; } }
 
-    static GameObject Body(string name, string material, Vector3 velocity)
+    static GameObject Struck(string name, string material, Vector3 velocity)
     {
         GameObject go = Prop(name, new Vector3(0, 0, 9));
         go.collider.sharedMaterial = new PhysicMaterial { name = material };
@@ -29,9 +29,9 @@ public class SoundTests : RigTest
         Audio.AddAudioAlternative(wood.forceGroups[1], hard);
         Audio.ChangeProbabilityRange(AudioSystem.AudioProbabilityRanges.allTheTime, 1);
         Audio.collisionInfo["Wood"]["Metal"].volumeRate = 0.75f;
-        GameObject crate = Body("Crate", "Wood", new Vector3(0, 0, 1));
+        GameObject crate = Struck("Crate", "Wood", new Vector3(0, 0, 1));
         crate.AddComponent<Item>();
-        GameObject pipe = Body("Pipe", "Metal", Vector3.zero);
+        GameObject pipe = Struck("Pipe", "Metal", Vector3.zero);
         crate.SendMessage("OnCollisionEnter", Hit(crate.collider, pipe.collider, Vector3.zero));
         Assert.Empty(Playing(soft));
         crate.rigidbody.velocity = new Vector3(0, 0, 2);
@@ -66,11 +66,11 @@ public class SoundTests : RigTest
         Audio.ChangeProbabilityRange(AudioSystem.AudioProbabilityRanges.often, 3);
         Assert.Equal(new[] { thud }, velvet.forceGroups.SelectMany(g => g.soundEffects).Select(a => a.audioClip));
 
-        GameObject cushion = Body("Cushion", "CUSTOM", new Vector3(0, 0, 2));
+        GameObject cushion = Struck("Cushion", "CUSTOM", new Vector3(0, 0, 2));
         Item item = cushion.AddComponent<Item>();
         item.useCustomMaterial = true;
         item.customMaterial = "Velvet";
-        GameObject floor = Body("Floor", "Stone", Vector3.zero);
+        GameObject floor = Struck("Floor", "Stone", Vector3.zero);
         cushion.SendMessage("OnCollisionEnter", Hit(cushion.collider, floor.collider, Vector3.zero));
         Assert.Single(Playing(thud));
 
