@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Counts signals from the objects in four lists and fires "Event" once every rule is met: each
+/// Counts signals from the objects in four lists and calls Finished once every rule is met: each
 /// object in allAlways and allOnce counted, and at least someAlwaysAmount and someOnceAmount of the
 /// other two.
 /// </summary>
@@ -87,7 +87,7 @@ public abstract class EventCounterListener : MonoBehaviour {
 			&& someAlwaysCompleted >= someAlwaysAmount
 			&& someOnceCompleted >= someOnceAmount) {
 			
-			// Once this is set, later counts and uncounts are ignored and the event never fires
+			// Once this is set, later counts and uncounts are ignored and Finished never runs
 			// again.
 			finished = true;
 			Finished();
