@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Sends Event(true) every frame position, angle and states all hold, and Event(false) once after
-/// the item leaves the target sphere.
+/// Sends Event(true) once when position, angle and states all come to hold, and Event(false) once
+/// after the item leaves the target sphere.
 /// </summary>
 public class CorrectPosition : StateChecker
 {
@@ -23,9 +23,6 @@ public class CorrectPosition : StateChecker
 
     void Start()
     {
-        // Normalizing changes the Euler target: (0,90,0) becomes (0,1,0), a one-degree angle, not
-        // 90.
-        angleTarget.Normalize();
         item = GetComponent<Item>();
 
         //trigger
@@ -36,7 +33,7 @@ public class CorrectPosition : StateChecker
         targetScript.actor = this.gameObject;
         SphereCollider c = targetTrigger.AddComponent(typeof(SphereCollider)) as SphereCollider;
         c.isTrigger = true;
-        c.transform.position = c.center = positionTarget;
+        c.transform.position = positionTarget;
         c.radius = positionExactness;
         // Kept off raycasts so it doesn't block look or grab tests.
         c.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
@@ -69,10 +66,11 @@ public class CorrectPosition : StateChecker
         {
             if(positionSatisfied||!useTargetPosition)
             {
-                if(CheckStateValues())
+                if(!fullySatisfied&&CheckStateValues())
                 {
                     fullySatisfied=true;
-                    // Sent every frame while satisfied, not just on the first.
+                    // Sent once; TargetLocationLeft clears fullySatisfied, so it is sent again on
+                    // the next return.
                     gameObject.SendMessage("Event",true,SendMessageOptions.DontRequireReceiver);
                 }
             }

@@ -257,7 +257,8 @@ public class DialoguePrompter : MonoBehaviour
 	public void StopDialogue() 
 	{
 		StopAllCoroutines();
-		guiText.enabled = false;
+		foreach(GUIText sub in subTexts) sub.enabled = false;
+		if(dialogues != null) foreach(Dialogue dialogue in dialogues.Values) dialogue.isPlaying = false;
 		audioPool.StopAll();
 	}
 

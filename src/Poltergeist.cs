@@ -270,7 +270,7 @@ public class Poltergeist : MonoBehaviour
 
 	public void FlickerLight ()
 	{
-		var myLight = nearbyLightSwitches [Random.Range (0, nearbyLightSwitches.Count - 1)];
+		var myLight = nearbyLightSwitches [Random.Range (0, nearbyLightSwitches.Count)];
 		myLight.StartCoroutine (myLight.Flicker ());
 	}
 
@@ -279,9 +279,7 @@ public class Poltergeist : MonoBehaviour
 								
 		UpdateActionList ();
 		if (myActions.Count > 0) {
-			// Random.Range with ints excludes the upper bound, so passing Count - 1 means the last
-			// entry is never chosen.
-			chosenAction = myActions [Random.Range (0, myActions.Count - 1)];
+			chosenAction = myActions [Random.Range (0, myActions.Count)];
 
 			if (chosenAction == bumpItem) {
 				BumpItem (5);
@@ -354,14 +352,14 @@ public class Poltergeist : MonoBehaviour
 
 	void BumpItem (float power)
 	{
-		var r = nearbyItems [Random.Range (0, nearbyItems.Count - 1)].primaryRigidbody;
+		var r = nearbyItems [Random.Range (0, nearbyItems.Count)].primaryRigidbody;
 		var dir = (player.position-r.position).normalized;
 		dir *= power;
 		// Fixed upward force so the item hops regardless of power.
 		dir.y = 10;
 		r.AddForce (dir);
 
-		var c = nearbyCloths [Random.Range (0, nearbyCloths.Count - 1)];
+		var c = nearbyCloths [Random.Range (0, nearbyCloths.Count)];
 		// Cloth push is a random direction scaled to a twentieth of the item's bump power.
 		c.AddForceAtPosition (new Vector3(Random.Range(-1f,1f),Random.Range(-1f,1f),Random.Range(-1f,1f))*power/20f, c.transform.position, 1f);
 	}
@@ -369,7 +367,7 @@ public class Poltergeist : MonoBehaviour
 	void FlipLight ()
 	{		
 		var lights = (LightSwitch[])FindObjectsOfType(typeof(LightSwitch));
-		var myLight = lights [Random.Range (0, lights.Length - 1)];
+		var myLight = lights [Random.Range (0, lights.Length)];
 		myLight.SendMessage ("Interact", gameObject);
 	}
 
@@ -389,10 +387,8 @@ public class Poltergeist : MonoBehaviour
 
 	void ThrowItemRandom ()
 	{	
-		var myItem = lightItems [Random.Range (0, lightItems.Count - 1)];
-		// Integer Random.Range(-1, 1) yields -1 or 0, so horizontal throw components are never
-		// positive.
-		myItem.primaryRigidbody.velocity = new Vector3 (Random.Range (-1, 1), 1, Random.Range (-1, 1)) * 5;
+		var myItem = lightItems [Random.Range (0, lightItems.Count)];
+		myItem.primaryRigidbody.velocity = new Vector3 (Random.Range (-1f, 1f), 1, Random.Range (-1f, 1f)) * 5;
 	}
 
 	void ThrowItemHostile ()
@@ -406,7 +402,7 @@ public class Poltergeist : MonoBehaviour
 			if (nearbyLights.Count == 0) {
 				ThrowItemRandom ();
 			} else {
-				var myItem = nearbyLights [Random.Range (0, nearbyLights.Count - 1)];
+				var myItem = nearbyLights [Random.Range (0, nearbyLights.Count)];
 				myItem.primaryRigidbody.velocity =Vector3.Normalize (player.position - myItem.primaryRigidbody.position) * 5;
 			}
 		}
@@ -473,7 +469,7 @@ public class Poltergeist : MonoBehaviour
 
 	void SnatchCarpet (Rigidbody r)
 	{
-		r.velocity = new Vector3 (Random.Range (-1, 1), 0, Random.Range (-1, 1)) * 5;
+		r.velocity = new Vector3 (Random.Range (-1f, 1f), 0, Random.Range (-1f, 1f)) * 5;
 	}
 
 	void SpawnFocusBall ()
@@ -482,8 +478,8 @@ public class Poltergeist : MonoBehaviour
 
 	void ThrowHeavyRandom ()
 	{
-		var myItem = heavyItems [Random.Range (0, heavyItems.Count - 1)];
-		myItem.primaryRigidbody.velocity = new Vector3 (Random.Range (-1, 1), 1, Random.Range (-1, 1)) * 3;
+		var myItem = heavyItems [Random.Range (0, heavyItems.Count)];
+		myItem.primaryRigidbody.velocity = new Vector3 (Random.Range (-1f, 1f), 1, Random.Range (-1f, 1f)) * 3;
 	}
 
 	void ThrowHeavyHostile ()
@@ -497,7 +493,7 @@ public class Poltergeist : MonoBehaviour
 			if (nearbyHeavies.Count == 0) {
 				ThrowHeavyRandom ();
 			} else {
-				var myItem = nearbyHeavies [Random.Range (0, nearbyHeavies.Count - 1)];
+				var myItem = nearbyHeavies [Random.Range (0, nearbyHeavies.Count)];
 				myItem.primaryRigidbody.velocity =Vector3.Normalize (player.position - myItem.primaryRigidbody.position) * 5;
 			}
 		}

@@ -22,6 +22,7 @@ public class PoltergeistPossess : MonoBehaviour
 	public bool useLifeline;
 	public float lifelineTime;
 	private float timer;
+	private float lifelineTimer;
 	private bool isRacketing;
 
 
@@ -52,6 +53,7 @@ public class PoltergeistPossess : MonoBehaviour
 			if (timer <= 0) {
 				GameObject hit;
 				if (FindNewTarget (out hit)) {
+					lifelineTimer = 0;
 					target = hit.transform.gameObject;
 					isRacketing = false;
 					if (debugLog)
@@ -97,6 +99,7 @@ public class PoltergeistPossess : MonoBehaviour
 			if (isRacketing) {
 				GameObject hit;
 				if (FindNewTarget (out hit)) {
+					lifelineTimer = 0;
 					// Travel time grows with distance: with immediateInitCD 1, immediateDistCD 0.5
 					// and a 4-unit hop, timer is 3 seconds.
 					timer = immediateInitCD + immediateDistCD * (target.transform.position - hit.transform.position).magnitude;
@@ -162,11 +165,11 @@ public class PoltergeistPossess : MonoBehaviour
 		}
 		}
 
-		// After repeated failures, the timer grows by one frame each call; reaching lifelineTime
-		// forces a jump to lifelineTarget.
+		// Each failed search adds a frame to lifelineTimer, apart from the racket cooldown;
+		// reaching lifelineTime forces a jump to lifelineTarget.
 		if (useLifeline) {
-			timer += Time.deltaTime;
-			if (timer>=lifelineTime) {
+			lifelineTimer += Time.deltaTime;
+			if (lifelineTimer>=lifelineTime) {
 				hit = lifelineTarget;
 				if (debugLog)
 					Debug.Log ("PG - Lifeline to: " + hit.name);

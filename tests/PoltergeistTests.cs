@@ -40,9 +40,12 @@ public class PoltergeistTests : RigTest
         Rosalie.angerBumpPower = Line(100, 100);
         Rosalie.angerFlickerChance = Line(1, 1);
         Rosalie.angerActionRate = Line(0.1f, 0.1f);
-        GameObject vase = Prop("Vase", new Vector3(0, 1.6f, 3));
-        vase.AddComponent<MeshRenderer>();
-        vase.AddComponent<Item>();
+        GameObject vase = Prop("Vase", new Vector3(0, 1.6f, 3)), jar = Prop("Jar", new Vector3(0.3f, 1.6f, 3));
+        foreach (GameObject item in new[] { vase, jar })
+        {
+            item.AddComponent<MeshRenderer>();
+            item.AddComponent<Item>();
+        }
         Make("Curtain", new Vector3(0.5f, 1.6f, 3)).AddComponent<InteractiveCloth>().gameObject.AddComponent<MeshRenderer>();
         LightSwitch lamp = Make("Lamp", new Vector3(1, 1, 1)).AddComponent<LightSwitch>();
         lamp.flicker = Line(1, 1);
@@ -50,15 +53,23 @@ public class PoltergeistTests : RigTest
         Rosalie.ReportMistake(1, vase.transform);
         Rosalie.ReportMistake(0.5f, vase.transform);
         Rosalie.ForgiveMistake(1, vase.transform);
-        Step(10);
+        Step(20);
         Assert.True(lamp.flickering);
-        Assert.True(vase.rigidbody.velocity.y > 0);
+        Assert.True(vase.rigidbody.velocity.y > 0 && jar.rigidbody.velocity.y > 0);
         Assert.True(Rosalie.anger > 0);
+        Rosalie.flipLight.maxLevel = 1;
+        int flips = 0;
+        for (int i = 0; i < 10; i++)
+        {
+            Rosalie.RandomAction();
+            if (Rosalie.chosenAction == Rosalie.flipLight) flips++;
+        }
+        Assert.True(flips > 0);
         Rosalie.ForgiveMistake(0.5f, vase.transform);
         Rosalie.anger = 0.5f;
         Step(5);
         Assert.Equal(0.4f, Rosalie.anger, 3);
-        Rosalie.bumpItem.maxLevel = Rosalie.coolSpeed = 0;
+        Rosalie.bumpItem.maxLevel = Rosalie.flipLight.maxLevel = Rosalie.coolSpeed = 0;
         Rosalie.angerFlickerChance = new AnimationCurve();
     }
 
@@ -139,16 +150,19 @@ public class PoltergeistTests : RigTest
         GameObject low = Prop("Low", new Vector3(0, 3, 0)), high = Prop("High", new Vector3(0, 6, 0));
         lift.SendMessage("OnTriggerStay", low.collider);
         lift.SendMessage("OnTriggerStay", high.collider);
+        Step();
         Assert.Equal(new Vector3(0, 0.4f, 0), low.rigidbody.velocity);
         Assert.Equal(Vector3.zero, high.rigidbody.velocity);
         lift.liftBalanced = false;
         low.transform.position = new Vector3(0.5f, 3, 0);
         lift.SendMessage("OnTriggerStay", low.collider);
+        Step();
         Assert.True(low.rigidbody.velocity.y > 0.4f && low.rigidbody.angularVelocity != Vector3.zero);
 
         var hunter = Make("Hunter", new Vector3(0, 5, 0)).AddComponent<HunterColl>();
         GameObject part = Make("Part", new Vector3(0, 2, 0), high.transform);
         hunter.SendMessage("OnTriggerStay", part.AddComponent<BoxCollider>());
+        Step();
         Assert.Equal(0.04f, high.rigidbody.velocity.y, 4);
     }
 
@@ -183,8 +197,11 @@ public class PoltergeistTests : RigTest
         possess.useLifeline = true;
         possess.lifelineTarget = cup;
         possess.racketVSPlayerFreq = 1;
+        possess.lifelineTime = 0.5f;
         possess.reach = 1;
-        Step(3);
+        Step(20);
+        Assert.NotEqual(cup.transform.position, possess.transform.position);
+        Step(10);
         Assert.Equal(new Vector3(0, 0, -2), cup.rigidbody.velocity);
     }
 

@@ -201,7 +201,12 @@ public class SoundTests : RigTest
         Assert.False(slot.enabled);
         Assert.True(prompter.PlayDialogue("Intro", null, true));
         prompter.StopDialogue();
+        Assert.False(slot.enabled);
         Assert.Empty(Playing(intro.lines[0].audioClip));
+        prompter.PlayDialogue("Intro", null, true);
+        Assert.True(slot.enabled);
+        Assert.Single(Playing(intro.lines[0].audioClip));
+        prompter.StopDialogue();
 
         prompter.Unload("Dialogue/script", "/Resources/Voices");
         Step();

@@ -162,40 +162,52 @@ public class TriggerTests : RigTest
     }
 
     [Fact]
-    public void J7_CorrectPositionReportsWhileInPlaceAndOnceOnLeaving()
+    public void J7_CorrectPositionReportsOnceInPlaceAndOnceOnLeaving()
     {
-        GameObject vase = Prop("Vase", new Vector3(5.5f, 0, 0));
+        GameObject vase = Prop("Vase", new Vector3(2.3f, 0.5f, -6));
+        vase.transform.rotation = Quaternion.Euler(0, 90, 0);
         Recorder events = vase.AddComponent<Recorder>();
         var correct = vase.AddComponent<CorrectPosition>();
-        correct.useTargetPosition = true;
-        correct.positionTarget = new Vector3(5, 0, 0);
+        correct.useTargetPosition = correct.useTargetAngle = true;
+        correct.positionTarget = new Vector3(2, 0.5f, -6);
+        correct.angleTarget = new Vector3(0, 90, 0);
         Step(2);
-        Assert.Equal(new List<object> { true, true }, events.events);
-        vase.transform.position = new Vector3(9, 0, 0);
+        Assert.Equal(new List<object> { true }, events.events);
         GameObject target = GameObject.Find("TargetLocation - Vase");
+        Assert.Equal(correct.positionTarget, target.collider.bounds.center);
+        vase.transform.position = new Vector3(9, 0, 0);
         target.SendMessage("OnTriggerExit", vase.collider);
         target.SendMessage("OnTriggerExit", vase.collider);
         Step();
-        Assert.Equal(new List<object> { true, true, false }, events.events);
+        vase.transform.position = correct.positionTarget;
+        Step();
+        Assert.Equal(new List<object> { true, false, true }, events.events);
     }
 
     [Fact]
     public void J8_EventCounterListenerFinishesOnceTheRulesHold()
     {
-        GameObject a = Make("A"), b = Make("B"), c = Make("C");
+        GameObject a = Prop("A", new Vector3(3, 0, 0)), b = Prop("B", new Vector3(9, 0, 0)), c = Make("C");
+        foreach (GameObject item in new[] { a, b })
+        {
+            var correct = item.AddComponent<CorrectPosition>();
+            correct.useTargetPosition = true;
+            correct.positionTarget = new Vector3(3, 0, 0);
+        }
         GameObject tv = Make("TV");
         Recorder events = tv.AddComponent<Recorder>();
         var listener = tv.AddComponent<LivingRoomTV>();
-        listener.allAlways.Add(a);
-        listener.someOnce.AddRange(new[] { b, c });
+        listener.allAlways.AddRange(new[] { a, b });
+        listener.someOnce.Add(c);
         listener.someOnceAmount = 1;
         Step();
-        a.SendMessage("Event", true);
+        c.SendMessage("Event", true);
+        Step(2);
         a.SendMessage("Event", false);
-        b.SendMessage("Event", true);
+        b.transform.position = new Vector3(3, 0, 0);
+        Step();
         Assert.Empty(events.events);
         a.SendMessage("Event", true);
-        c.SendMessage("Event", true);
         Assert.Equal(new List<object> { true }, events.events);
     }
 }
