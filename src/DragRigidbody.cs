@@ -379,6 +379,7 @@ public class DragRigidbody : MonoBehaviour {
 	}
 
 	private IEnumerator HoldObject() {
+		carryingPower = liftPower;
 		SFXMaster.CreateFromPrefab(holdSound, GrabbedPointWorld, grabbedObject.FindColliderMaterial(), 1f);
 		
 		while (isGrabbing && (isGrabbing = Input.GetButton("PickUp"))) {

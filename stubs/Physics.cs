@@ -32,13 +32,16 @@ namespace UnityEngine
             }
         }
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { velocity += Change(force, mode); }
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { angularVelocity += Change(rotation * torque, mode); }
+        // Added forces are kept until the next rigidbody step.
+        private Vector3 addedVelocity, addedAngularVelocity;
+
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { addedVelocity += Change(force, mode); }
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { addedAngularVelocity += Change(rotation * torque, mode); }
 
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
         {
             AddForce(force, mode);
-            angularVelocity += Change(Vector3.Cross(position - worldCenterOfMass, force), mode);
+            addedAngularVelocity += Change(Vector3.Cross(position - worldCenterOfMass, force), mode);
         }
 
         public void WakeUp() { }
@@ -48,10 +51,15 @@ namespace UnityEngine
             return collider != null ? collider.bounds.ClosestPoint(point) : position;
         }
 
-        // The rigidbody step: a body that is not kinematic moves by its velocities.
+        // The rigidbody step: a body that is not kinematic takes the added forces, then moves by
+        // its velocities.
         internal void Step(float deltaTime)
         {
+            Vector3 added = addedVelocity, addedAngular = addedAngularVelocity;
+            addedVelocity = addedAngularVelocity = Vector3.zero;
             if (isKinematic) return;
+            velocity += added;
+            angularVelocity += addedAngular;
             position += velocity * deltaTime;
             if (!freezeRotation && angularVelocity.sqrMagnitude > 0)
                 rotation = Quaternion.AngleAxis(angularVelocity.magnitude * deltaTime * Mathf.Rad2Deg, angularVelocity) * rotation;

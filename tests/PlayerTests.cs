@@ -109,10 +109,10 @@ public class PlayerTests : RigTest
         Input.SetAxis("Mouse X", 0);
         Step();
 
-        Vector3 last = book.rigidbody.velocity;
+        Vector3 before = book.transform.position;
         Input.SetButton("PickUp", false);
         Step();
-        Assert.Equal(last * Drag.throwPower, book.rigidbody.velocity);
+        Assert.True(Vector3.Distance((book.transform.position - before) / 0.02f * Drag.throwPower, book.rigidbody.velocity) < 1e-3f);
         Assert.False(Drag.isGrabbing || Drag.isLifting || Helper.COMPONENTS_Walker.LockControl);
         Assert.Equal(new List<string> { "Interact", "CeaseInteract" }, recorder.messages);
     }
@@ -120,7 +120,7 @@ public class PlayerTests : RigTest
     [Fact]
     public void DragRigidbodyDragsHeavyHoldsHeaviestAndPushesHinged()
     {
-        foreach (float mass in new[] { 20f, 30f, 5f })
+        foreach (float mass in new[] { 5f, 30f, 20f })
         {
             GameObject thing = Prop("Thing", new Vector3(0, 1.6f, 0.8f), mass);
             if (mass == 5) thing.AddComponent<HingeJoint>();
@@ -131,9 +131,12 @@ public class PlayerTests : RigTest
             Assert.True(Drag.isGrabbing && !Drag.isLifting);
             if (mass == 30)
             {
-                Player.transform.position = new Vector3(0, 1, -2);
-                Step();
-                Assert.True(Player.rigidbody.velocity.z > 0);
+                Player.rigidbody.freezeRotation = true;
+                Input.SetAxis("Vertical", -1);
+                Step(50);
+                Input.SetAxis("Vertical", 0);
+                Player.rigidbody.freezeRotation = false;
+                Assert.True(Player.transform.position.z > -1);
             }
             Input.SetButton("PickUp", false);
             Step();
@@ -141,7 +144,7 @@ public class PlayerTests : RigTest
             Object.DestroyImmediate(thing);
             Player.transform.position = new Vector3(0, 1, 0);
             Player.transform.rotation = Quaternion.identity;
-            Player.rigidbody.angularVelocity = Vector3.zero;
+            Player.rigidbody.velocity = Player.rigidbody.angularVelocity = Vector3.zero;
             InputHandler.SetMousePosition(Helper.MidScreen);
         }
     }

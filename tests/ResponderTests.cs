@@ -242,8 +242,10 @@ public class ResponderTests : RigTest
         Helper.COMPONENTS_PlayerPhysics.lockBodyRotation = true;
         Player.rigidbody.constraints = RigidbodyConstraints.FreezeRotation;
         push.SendMessage("Event");
+        Step();
         float first = Player.rigidbody.velocity.z;
         push.SendMessage("Event");
+        Step();
         Assert.False(Helper.COMPONENTS_Walker.enabled || Helper.COMPONENTS_PlayerPhysics.lockBodyRotation);
         Assert.Equal(RigidbodyConstraints.None, Player.rigidbody.constraints);
         Assert.True(first > 0);
