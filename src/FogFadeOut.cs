@@ -27,7 +27,7 @@ public class FogFadeOut : MonoBehaviour {
 
         // Runs for as long as the curve lasts, so the last key's time sets how long the fade
         // takes.
-        while (timer < fogStartDistance.length) { // while the fog is still bigger than it should be
+        while (fogStartDistance.length > 0 && timer < fogStartDistance[fogStartDistance.length - 1].time) { // while the fog is still bigger than it should be
 
             // Density is fixed at 0.2 on every frame of the fade.
             fog.globalDensity = .2F;

@@ -83,7 +83,7 @@ public class LightSwitch : MonoBehaviour
 
 			// Intensities are scaled from the values stored at start, so the curve's value 1 means
 			// original strength; they are not restored afterwards.
-			while (Time.time - startTime < flicker.length)
+			while (flicker.length > 0 && Time.time - startTime < flicker[flicker.length - 1].time)
 			{
 				foreach (Light l in lights)
 				{

@@ -46,7 +46,7 @@ public class LightningBlast : MonoBehaviour {
 
         StartCoroutine("ThunderSound");
 
-        while (Time.time - startTime < lightningTime.length) {
+        while (lightningTime.length > 0 && Time.time - startTime < lightningTime[lightningTime.length - 1].time) {
             foreach (Light l in lightning) {
                 l.intensity = lightningTime.Evaluate(Time.time - startTime) * lightPower;
             }

@@ -170,8 +170,9 @@ namespace UnityEngine
         public AnimationCurve() : this(new Keyframe[0]) { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys.OrderBy(k => k.time).ToArray(); }
 
-        // The last key's time, as the scripts read it.
-        public float length { get { return keys.Length == 0 ? 0 : keys[keys.Length - 1].time; } }
+        // The number of keys, and each key by its index.
+        public int length { get { return keys.Length; } }
+        public Keyframe this[int index] { get { return keys[index]; } }
 
         public float Evaluate(float time)
         {
