@@ -23,6 +23,7 @@ public class AudioSourcePool : ScriptableObject
     private void SetupPool(int size, Transform owner)
     {
         poolSize = size;
+        audioIndex = 0;
         audioGOs = new GameObject[poolSize];
         audioSources = new AudioSource[poolSize];
         GameObject existing;
@@ -54,8 +55,8 @@ public class AudioSourcePool : ScriptableObject
 
     public bool FindFree(out AudioSource source, out GameObject sourceGO)
     {
-        // Round-robin search from where the last call stopped. It can report no free source after
-        // checking fewer than all of them.
+        // Round-robin search from where the last call stopped; it reports no free source once every
+        // one of them is playing.
         byte start = audioIndex;
         do
         {
@@ -63,7 +64,7 @@ public class AudioSourcePool : ScriptableObject
             sourceGO = audioGOs[audioIndex];
             audioIndex++;
             if (audioIndex >= poolSize) audioIndex = 0;
-            if (audioIndex == start)
+            if (audioIndex == start && source.isPlaying)
             {
                 return false;
             }

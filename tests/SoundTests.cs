@@ -83,6 +83,24 @@ public class SoundTests : RigTest
     }
 
     [Fact]
+    public void AudioSourcePoolGivesItsLastIdleSourceAndStartsOverWhenResized()
+    {
+        var pool = ScriptableObject.CreateInstance<AudioSourcePool>();
+        Transform owner = Make("Pool").transform;
+        AudioSource source;
+        GameObject sourceGO;
+        pool.ChangePoolSize(1, owner);
+        Assert.True(pool.FindFree(out source, out sourceGO));
+        source.clip = new AudioClip { length = 1 };
+        source.Play();
+        Assert.False(pool.FindFree(out source, out sourceGO));
+        pool.ChangePoolSize(4, owner);
+        for (int i = 0; i < 3; i++) pool.FindFree(out source, out sourceGO);
+        pool.ChangePoolSize(2, owner);
+        Assert.True(pool.FindFree(out source, out sourceGO));
+    }
+
+    [Fact]
     public void ForceGroupsPickByCumulativeWeightAndThresholdsAreStrict()
     {
         AudioForceGroup group = ScriptableObject.CreateInstance<AudioForceGroup>();
