@@ -196,22 +196,23 @@ public class AudioSystem : MonoBehaviour
             if (c.contacts[0].thisCollider.rigidbody != null) Debug.Log("this vel: " + c.contacts[0].thisCollider.rigidbody.velocity);
             if (c.contacts[0].otherCollider.rigidbody != null) Debug.Log("other vel: " + c.contacts[0].otherCollider.rigidbody.velocity);
             Debug.Log("dot: " + Vector3.Dot(c.contacts[0].normal, c.relativeVelocity));
-            // Looks up the actor's name before CUSTOM is resolved.
-            Debug.Log("min force req: " + collisionGroups[actorMatOriginal].LowestForceRequired);
         }
 
         if (actorMatOriginal == SoundPrefab.Materials.CUSTOM.ToString())
         {
-            // A collider marked CUSTOM must carry an Item component, otherwise this throws.
+            // A collider marked CUSTOM must carry an Item component, otherwise this throws. An
+            // Item without a custom material sounds as None.
             var item = c.contacts[0].thisCollider.GetComponent<Item>();
-            if (item.useCustomMaterial) actorMatOriginal = item.customMaterial;
+            actorMatOriginal = item.useCustomMaterial ? item.customMaterial : SoundPrefab.Materials.None.ToString();
         }
 
         if (acteeMatOriginal == SoundPrefab.Materials.CUSTOM.ToString())
         {
             var item = c.contacts[0].otherCollider.GetComponent<Item>();
-            if (item.useCustomMaterial) acteeMatOriginal = item.customMaterial;
+            acteeMatOriginal = item.useCustomMaterial ? item.customMaterial : SoundPrefab.Materials.None.ToString();
         }
+
+        if (debugAudio) Debug.Log("min force req: " + collisionGroups[actorMatOriginal].LowestForceRequired);
 
         // Plays when either side's lowest threshold is reached. The side below its own threshold
         // gets a null clip and plays silently.

@@ -76,6 +76,7 @@ public class SoundTests : RigTest
 
         Audio.RemoveCustomSoundMaterial("Velvet");
         Assert.False(item.useCustomMaterial || Audio.collisionGroups.ContainsKey("Velvet") || Audio.collisionInfo["Wood"].ContainsKey("Velvet"));
+        cushion.SendMessage("OnCollisionEnter", Hit(cushion.collider, floor.collider, Vector3.zero));
         Audio.ChangePoolSize(3);
         Assert.NotNull(GameObject.Find("AudioSystem Audio_2"));
         Assert.Null(GameObject.Find("AudioSystem Audio_3"));
