@@ -18,6 +18,8 @@ public abstract class Flashback : MonoBehaviour {
     //=========WHEN INSTATIATED=========
     [HideInInspector]
     public List<Transform> originalParents; // this is making a record of the original parents of things
+    [HideInInspector]
+    public List<Rigidbody> originallyKinematic; // the bodies that were kinematic before they were adopted
 
     public void OnEnable() {
         lastPosition = transform.position;
@@ -167,6 +169,7 @@ public abstract class Flashback : MonoBehaviour {
         // Parents are saved by index in thingsToAnimate; ReturnAllToParents depends on that list
         // staying in the same order.
         originalParents = new List<Transform>();
+        originallyKinematic = new List<Rigidbody>();
         foreach (Transform t in thingsToAnimate) // holds the currrent neighbor relatioships
         {
             originalParents.Add(t.parent);
@@ -178,6 +181,7 @@ public abstract class Flashback : MonoBehaviour {
             foreach (Rigidbody r in t.GetComponentsInChildren<Rigidbody>()) {
                 // Kinematic bodies follow the animated parent instead of being moved by physics
                 // while it plays.
+                if (r.isKinematic) originallyKinematic.Add(r);
                 r.isKinematic = true;
             }
 
@@ -190,7 +194,7 @@ public abstract class Flashback : MonoBehaviour {
             t.parent = originalParents[thingsToAnimate.IndexOf(t)];
 
             foreach (Rigidbody r in t.GetComponentsInChildren<Rigidbody>()) {
-                r.isKinematic = false;
+                r.isKinematic = originallyKinematic.Contains(r);
             }
         }
     }

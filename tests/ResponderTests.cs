@@ -378,6 +378,8 @@ public class ResponderTests : RigTest
         GameObject chair = Prop("Chair", new Vector3(1, 0, 1));
         GameObject room = Make("Room");
         chair.transform.parent = room.transform;
+        Rigidbody leg = Make("Leg", Vector3.zero, chair.transform).AddComponent<Rigidbody>();
+        leg.isKinematic = true;
         var flashback = Make("Flashback").AddComponent<Flashback1>();
         flashback.thingsToAnimate.Add(chair.transform);
         flashback.gameObject.AddComponent<Animation>().clip = new AnimationClip { length = 5 };
@@ -394,7 +396,7 @@ public class ResponderTests : RigTest
         flashback.SendMessage("EndFlashback");
         flashback.ReturnAllToParents();
         Assert.Same(room.transform, chair.transform.parent);
-        Assert.False(chair.rigidbody.isKinematic);
+        Assert.True(!chair.rigidbody.isKinematic && leg.isKinematic);
         Assert.Equal(0.2f, Player.rigidbody.mass);
         flashback.Forget(new[] { chair.transform });
         Assert.Empty(flashback.thingsToReset);
