@@ -197,13 +197,13 @@ public class DialoguePrompter : MonoBehaviour
 
 					subIndex++;
 
+					if(!sub.enabled) break;
+
 					if(subIndex >= maxConcurrentDialogues) 
 					{
 						Debug.LogWarning("Couldn't play any more concurrent dialogues.");
 						break;
 					}
-
-					if(!sub.enabled) break;
 				}
 
 				sub.enabled = true;
@@ -288,12 +288,12 @@ public class DialoguePrompter : MonoBehaviour
 			}
 		}
 
-		string[] files = Directory.GetFiles(Application.dataPath + audioPath);
+		Object[] files = Resources.LoadAll(audioPath, typeof(AudioClip));
 
 		Object[] sounds = GameObject.FindObjectsOfType(typeof(AudioClip));
 
 		for(int i = 0; i < files.Length; i++) {
-			string fileName = Path.GetFileNameWithoutExtension(files[i]);
+			string fileName = files[i].name;
 			Object clip = sounds.FirstOrDefault(x => x.name == fileName);
 
 			if(clip != null) 
@@ -305,8 +305,8 @@ public class DialoguePrompter : MonoBehaviour
 
 	/// <summary>
 	/// Format: "#name" starts a dialogue. "+x" or "-x" starts a line with delay x or -x. Other text
-	/// appends to the current line's subtitles. A blank line closes the line. Text before any +/-
-	/// starts a line with delay 0.
+	/// appends to the current line's subtitles. A blank line, a heading or the end closes the line.
+	/// Text before any +/- starts a line with delay 0.
 	/// </summary>
 	public void  Load(string textPath, string audioPath) 
 	{		
@@ -330,7 +330,10 @@ public class DialoguePrompter : MonoBehaviour
 			{
 				if(dialogue != null) 
 				{
-					// A later dialogue with the same name replaces the earlier one.
+					// A heading closes the pending line. A later dialogue with the same name
+					// replaces the earlier one.
+					if(line != null) AddLine(diaHasAudio, lines, line, dialogue, voices);
+					line = null;
 					dialogues[dialogue.name] = dialogue;
 				}
 
@@ -392,6 +395,7 @@ public class DialoguePrompter : MonoBehaviour
 
 		if(dialogue != null) 
 		{
+			if(line != null) AddLine(diaHasAudio, lines, line, dialogue, voices);
 			dialogues[dialogue.name] = dialogue;
 		}
 	}

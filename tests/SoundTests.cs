@@ -189,7 +189,7 @@ public class SoundTests : RigTest
         Directory.CreateDirectory(Path.Combine(data, "Resources", "Voices"));
         Directory.CreateDirectory(Path.Combine(data, "Resources", "Dialogue"));
         File.WriteAllText(Path.Combine(data, "Resources", "Dialogue", "script.txt"),
-            "#Intro\n+0.5\nHello there.\nHow are you?\n\n-0.1\nBye.\n\n#Quiet\nJust text.\n");
+            "#Intro\n+0.5\nHello there.\nHow are you?\n\n-0.1\nBye.\n#Quiet\nJust text.");
         Wav(Path.Combine(data, "Resources", "Voices", "Intro - 1.wav"), 8000);
         Wav(Path.Combine(data, "Resources", "Voices", "intro - 2.wav"), 4000);
         Application.dataPath = data;
@@ -227,7 +227,7 @@ public class SoundTests : RigTest
         Assert.Single(Playing(intro.lines[0].audioClip));
         prompter.StopDialogue();
 
-        prompter.Unload("Dialogue/script", "/Resources/Voices");
+        prompter.Unload("Dialogue/script", "Voices");
         Step();
         Assert.Empty(prompter.dialogues);
         Assert.False(intro.lines[0].audioClip);
