@@ -20,6 +20,7 @@ public class DisableFlashlight : MonoBehaviour {
         // Blocks toggling first so the player cannot switch the light back on during the wait.
         Helper.COMPONENTS_Aim.canToggleLight = false; // turn off light
         Helper.COMPONENTS_Aim.light.enabled = false;
-        StartCoroutine(TurnBackOn()); // wait and turn it back on (automatically)
+        StopCoroutine("TurnBackOn");
+        StartCoroutine("TurnBackOn"); // wait and turn it back on (automatically)
     }
 }

@@ -51,7 +51,8 @@ public class FireFlicker : MonoBehaviour
 	public void Kindle()
 	{
 		 light.enabled = true;
-		StartCoroutine (ChangeCourse());
+		StopCoroutine ("ChangeCourse");
+		StartCoroutine ("ChangeCourse");
 		timer = startTime;
 		state = lightState.starting;
 	}

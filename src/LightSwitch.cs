@@ -97,10 +97,12 @@ public class LightSwitch : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Sets a definite state rather than toggling; the connected state stores the inverse of isOn.
+	/// Sets a definite state rather than toggling; the connected state stores the inverse of isOn,
+	/// and the switch turns only when the state changes.
 	/// </summary>
 	public void SetLights (bool on)
 	{
+		bool changed = isOn != on;
 		isOn = on;
 		foreach (Light l in lights)
 		{
@@ -110,7 +112,7 @@ public class LightSwitch : MonoBehaviour
 		{
 			Helper.COMPONENTS_StateHolder.states[connectedState].ValueBool = !isOn;
 		}
-		if (switchRotate != 0)
+		if (switchRotate != 0 && changed)
 		{
 			if (isOn)
 			{
