@@ -75,9 +75,9 @@ public class Door : MonoBehaviour
 			}
 		}
 		
+		weather = (WeatherMan) FindObjectOfType (typeof (WeatherMan));
 		if (overrideSoundWithWeather && audio)
 		{
-			weather = (WeatherMan) FindObjectOfType (typeof (WeatherMan));
 			weather.audios.Add (audio);
 		}
 	}
@@ -106,9 +106,7 @@ public class Door : MonoBehaviour
 			foreach (InteractiveCloth cloth in curtains) 
 			{
 				Vector3 wind = transform.forward.normalized; 
-				// Curtains take their wind from the current weather entry, so weather must have
-				// been found in Start; it is only looked up when overrideSoundWithWeather and an
-				// AudioSource are both set.
+				// Curtains take their wind from the current weather entry that Start found.
 				float windRandom = weather.weathers[(int)weather.currentWeather].windRandomStrength; 
 				print (wind);
 				cloth.externalAcceleration = wind * weather.weathers[(int)weather.currentWeather].windStrength;
@@ -117,7 +115,7 @@ public class Door : MonoBehaviour
 		}
 		else
 		{
-			if (Quaternion.Angle (item.primaryRigidbody.transform.localRotation, Quaternion.Euler (closedAngle)) < 5f && !closed && !item.IsGrabbed())
+			if (Quaternion.Angle (item.primaryRigidbody.transform.localRotation, Quaternion.Euler (closedAngle)) < 5f && !closed && !item.IsGrabbed() && !isOpening)
 			{
 				// Crude way of detecting when the door went to the closed position
 				SFXMaster.Create (closeSound, item.primaryRigidbody.position);
@@ -219,7 +217,7 @@ public class Door : MonoBehaviour
 			isClosing = false;
 			while (!locked && 
 				  Vector3.Angle (transform.forward, item.primaryRigidbody.transform.forward) < angle && 
-				  Vector3.Angle (transform.forward, item.primaryRigidbody.transform.forward) < item.primaryRigidbody.hingeJoint.limits.max &&
+				  Vector3.Angle (transform.forward, item.primaryRigidbody.transform.forward) < Mathf.Abs (item.primaryRigidbody.hingeJoint.limits.max) &&
 				  !isClosing)
 			{
 				closed = false;

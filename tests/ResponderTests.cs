@@ -85,6 +85,8 @@ public class ResponderTests : RigTest
     public void J11_DoorOpenerUnlocksAndOpensOrLocksAndCloses()
     {
         Door door = MakeDoor(5);
+        door.GetComponentInChildren<HingeJoint>().limits = new JointLimits { max = -90 };
+        door.closeSound = new AudioClip { length = 9 };
         door.locked = true;
         var opener = door.gameObject.AddComponent<DoorOpener>();
         opener.door = door;
@@ -97,6 +99,7 @@ public class ResponderTests : RigTest
         Transform leaf = door.item.primaryRigidbody.transform;
         Assert.False(door.locked || door.closed || door.isOpening);
         Assert.InRange(Vector3.Angle(door.transform.forward, leaf.forward), 30, 60);
+        Assert.Empty(Playing(door.closeSound));
 
         opener.unlocks = opener.opens = false;
         opener.locks = opener.closes = true;
@@ -140,6 +143,14 @@ public class ResponderTests : RigTest
         door.locked = true;
         door.SendMessage("Interact");
         Assert.Single(Playing(door.cantOpenSound));
+
+        Object.DestroyImmediate(door.gameObject);
+        Door bare = MakeDoor();
+        bare.curtains = door.curtains;
+        Step();
+        Input.SetButton("PickUp", true);
+        Step(3);
+        Assert.Equal(new Vector3(0, 0, 2), bare.curtains[0].externalAcceleration);
     }
 
     [Fact]
