@@ -143,8 +143,8 @@ public class DragRigidbody : MonoBehaviour {
 			icon.Aiming();
 			return;
 		}
-		// Cloth skips the rigidbody check below.
-		if(hit.collider.gameObject.GetComponent<InteractiveCloth>()) {
+		// Cloth on a rigidbody skips the kinematic check below.
+		if(hit.collider.gameObject.GetComponent<InteractiveCloth>() && hit.rigidbody) {
 			grabbedCloth = true;
 		} else {
 			// Nothing found with rigidbody
@@ -338,6 +338,7 @@ public class DragRigidbody : MonoBehaviour {
 		}
 
 		isLifting = false;
+		Helper.COMPONENTS_Walker.LockControl = false;
 		grabbedObject.useGravity = true;
 		Helper.IgnoreCollisions(grabbedObject.gameObject, player.gameObject, false);
 		// Because velocity is reset each step, the throw uses the last step's velocity scaled by
@@ -444,7 +445,7 @@ public class DragRigidbody : MonoBehaviour {
 		Destroy(grabbedObjectCollider);
 		grabbedObjectCollider = null;
 		grabbedObject = null;
-		isGrabbing = isRotating = false;
+		isGrabbing = isRotating = grabbedCloth = false;
 		InputHandler.LockMouse(false);
 		isAtMaxLeft = isAtMaxRight = isAtMaxDistance = isAtMinDistance = false;
 	}
@@ -455,8 +456,8 @@ public class DragRigidbody : MonoBehaviour {
 		while(counter < 1f && !isGrabbing && (isResettingX || isResettingZ)) {
 			Transform playerHead = Helper.OBJECTS_PlayerHead.transform;
 			Vector3 angles = playerHead.rotation.eulerAngles;
-			isResettingX = Mathf.DeltaAngle(angles.x, 0) > lookResetPrecision;
-			isResettingZ = Mathf.DeltaAngle(angles.z, 0) > lookResetPrecision;
+			isResettingX = Mathf.Abs(Mathf.DeltaAngle(angles.x, 0)) > lookResetPrecision;
+			isResettingZ = Mathf.Abs(Mathf.DeltaAngle(angles.z, 0)) > lookResetPrecision;
 			if(isResettingX || isResettingZ) {
 				// The blend factor grows by lookAtGrabbedObjectVel per second, so at 0.5 it
 				// reaches 1 after 2 seconds.

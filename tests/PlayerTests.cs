@@ -115,6 +115,17 @@ public class PlayerTests : RigTest
         Assert.True(Vector3.Distance((book.transform.position - before) / 0.02f * Drag.throwPower, book.rigidbody.velocity) < 1e-3f);
         Assert.False(Drag.isGrabbing || Drag.isLifting || Helper.COMPONENTS_Walker.LockControl);
         Assert.Equal(new List<string> { "Interact", "CeaseInteract" }, recorder.messages);
+
+        book.transform.position = new Vector3(0, 1.6f, 0.8f);
+        book.rigidbody.velocity = Vector3.zero;
+        InputHandler.SetMousePosition(Helper.MidScreen);
+        Input.SetButton("Rotate", true);
+        Input.SetButton("PickUp", true);
+        Step(2);
+        Assert.True(Drag.isLifting && Helper.COMPONENTS_Walker.LockControl);
+        Input.SetButton("PickUp", false);
+        Step();
+        Assert.False(Drag.isGrabbing || Helper.COMPONENTS_Walker.LockControl);
     }
 
     [Fact]
@@ -147,6 +158,12 @@ public class PlayerTests : RigTest
             Player.rigidbody.velocity = Player.rigidbody.angularVelocity = Vector3.zero;
             InputHandler.SetMousePosition(Helper.MidScreen);
         }
+        GameObject drape = Make("Drape", new Vector3(0, 1.6f, 0.8f));
+        drape.AddComponent<BoxCollider>();
+        drape.AddComponent<InteractiveCloth>();
+        Input.SetButton("PickUp", true);
+        Step();
+        Assert.True(Drawn("aiming") && !Drag.isGrabbing && !Drag.grabbedCloth);
     }
 
     [Fact]
