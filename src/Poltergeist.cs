@@ -116,8 +116,8 @@ public class Poltergeist : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Must pass the same power as the matching report, or increasePower will not return to exactly
-	/// zero and cooling never starts.
+	/// Must pass the same power as the matching report, or increasePower will not return to zero
+	/// and cooling never starts.
 	/// </summary>
 	public void ForgiveMistake (float power, Transform sender)
 	{
@@ -127,9 +127,8 @@ public class Poltergeist : MonoBehaviour
 
 	void Update ()
 	{
-		// Exact float comparison: cooling only happens when reports and forgives cancel out
-		// exactly.
-		if (increasePower == 0) {
+		// Cooling happens once reports and forgives cancel out, up to float rounding.
+		if (Mathf.Abs (increasePower) < 0.0001f) {
 			isAngry = false;
 			// Lerp with deltaTime eases the effects toward rest rather than cutting them off.
 			audio.volume = Mathf.Lerp (audio.volume, 0, Time.deltaTime);
@@ -204,6 +203,7 @@ public class Poltergeist : MonoBehaviour
 						yield return 0;
 						if (!visiProbe.isVisible) {
 							MoveItemToHome (i);
+							lostItems.Remove (i);
 							if (debugLog)
 								print ("moved " + i + " to original position");
 							// Stops after one move per pass so items reappear gradually, one every
@@ -398,13 +398,13 @@ public class Poltergeist : MonoBehaviour
 			if (Vector3.Distance (i.primaryRigidbody.position, player.position) < 10) {
 				nearbyLights.Add (i);
 			}
+		}
 
-			if (nearbyLights.Count == 0) {
-				ThrowItemRandom ();
-			} else {
-				var myItem = nearbyLights [Random.Range (0, nearbyLights.Count)];
-				myItem.primaryRigidbody.velocity =Vector3.Normalize (player.position - myItem.primaryRigidbody.position) * 5;
-			}
+		if (nearbyLights.Count == 0) {
+			ThrowItemRandom ();
+		} else {
+			var myItem = nearbyLights [Random.Range (0, nearbyLights.Count)];
+			myItem.primaryRigidbody.velocity =Vector3.Normalize (player.position - myItem.primaryRigidbody.position) * 5;
 		}
 	}
 
@@ -489,13 +489,13 @@ public class Poltergeist : MonoBehaviour
 			if (Vector3.Distance (i.primaryRigidbody.position, player.position) < 10) {
 				nearbyHeavies.Add (i);
 			}
+		}
 		
-			if (nearbyHeavies.Count == 0) {
-				ThrowHeavyRandom ();
-			} else {
-				var myItem = nearbyHeavies [Random.Range (0, nearbyHeavies.Count)];
-				myItem.primaryRigidbody.velocity =Vector3.Normalize (player.position - myItem.primaryRigidbody.position) * 5;
-			}
+		if (nearbyHeavies.Count == 0) {
+			ThrowHeavyRandom ();
+		} else {
+			var myItem = nearbyHeavies [Random.Range (0, nearbyHeavies.Count)];
+			myItem.primaryRigidbody.velocity =Vector3.Normalize (player.position - myItem.primaryRigidbody.position) * 5;
 		}
 	}
 	

@@ -51,7 +51,7 @@ public class PoltergeistTests : RigTest
         lamp.flicker = Line(1, 1);
         Step();
         Rosalie.ReportMistake(1, vase.transform);
-        Rosalie.ReportMistake(0.5f, vase.transform);
+        Rosalie.ReportMistake(0.1f, vase.transform);
         Rosalie.ForgiveMistake(1, vase.transform);
         Step(20);
         Assert.True(lamp.flickering);
@@ -65,7 +65,7 @@ public class PoltergeistTests : RigTest
             if (Rosalie.chosenAction == Rosalie.flipLight) flips++;
         }
         Assert.True(flips > 0);
-        Rosalie.ForgiveMistake(0.5f, vase.transform);
+        Rosalie.ForgiveMistake(0.1f, vase.transform);
         Rosalie.anger = 0.5f;
         Step(5);
         Assert.Equal(0.4f, Rosalie.anger, 3);
@@ -93,6 +93,23 @@ public class PoltergeistTests : RigTest
         Assert.Same(Rosalie.flipLight, Rosalie.chosenAction);
         Assert.False(lamp.lights[0].enabled);
         Rosalie.flipLight.maxLevel = 0;
+
+        var cups = new List<Item>();
+        for (int i = 0; i < 6; i++) cups.Add(Prop("Cup", new Vector3(i, 1, 3)).AddComponent<Item>());
+        Step();
+        Rosalie.lightItems.AddRange(cups);
+        Rosalie.heavyItems.AddRange(cups);
+        foreach (Poltergeist.Action hostile in new[] { Rosalie.throwItemHostile, Rosalie.throwHeavyHostile })
+        {
+            foreach (Item cup in cups) cup.rigidbody.velocity = Vector3.zero;
+            hostile.maxLevel = 1;
+            Rosalie.anger = 0.5f;
+            Rosalie.RandomAction();
+            hostile.maxLevel = 0;
+            Assert.Single(cups, cup => cup.rigidbody.velocity != Vector3.zero);
+        }
+        Rosalie.lightItems.Clear();
+        Rosalie.heavyItems.Clear();
     }
 
     [Fact]
