@@ -58,14 +58,14 @@ public class Archive : MonoBehaviour {
                 int x = (i % itemsPerRow) + 1;
 
                 // The row maths is integer division, so boxes in one row share a y.
-                GUI.Box(new Rect(padding * x + itemSize * (x - 1), window.y + padding + (itemHeight + yPadding) * (i - x) / itemsPerRow, itemSize, itemHeight), string.Empty);
+                GUI.Box(new Rect(padding * x + itemSize * (x - 1), window.y + padding + (itemHeight + yPadding) * (i - x + 1) / itemsPerRow, itemSize, itemHeight), string.Empty);
             }
 
             for (int i = 0; i < archiveItems.Count; i++) {
                 // Columns count from 1 so that the padding before the first box is included.
                 int x = (i % itemsPerRow) + 1; // we dont start counting at 0
 
-                GUI.DrawTexture(new Rect(padding * x + itemSize * (x - 1), window.y + padding + (itemHeight + yPadding) * (i - x) / itemsPerRow, itemSize, itemHeight), tex);
+                GUI.DrawTexture(new Rect(padding * x + itemSize * (x - 1), window.y + padding + (itemHeight + yPadding) * (i - x + 1) / itemsPerRow, itemSize, itemHeight), tex);
             }
             GUI.EndScrollView();
         }

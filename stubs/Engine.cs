@@ -39,6 +39,7 @@ namespace UnityEngine
             Resume(false);
             Broadcast("LateUpdate");
             GUI.drawnTextures.Clear();
+            GUI.drawnRects.Clear();
             Broadcast("OnGUI");
             Object.DestroyDue();
             Input.EndFrame();

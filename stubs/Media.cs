@@ -205,11 +205,12 @@ namespace UnityEngine
     {
         // What the scripts drew in this frame's OnGUI, for the host to read back.
         public static readonly List<Texture> drawnTextures = new List<Texture>();
+        public static readonly List<Rect> drawnRects = new List<Rect>();
 
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
         public static void EndScrollView() { }
         public static void Box(Rect position, string text) { }
-        public static void DrawTexture(Rect position, Texture image) { drawnTextures.Add(image); }
+        public static void DrawTexture(Rect position, Texture image) { drawnTextures.Add(image); drawnRects.Add(position); }
     }
 
     public static class Gizmos

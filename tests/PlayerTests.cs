@@ -172,6 +172,7 @@ public class PlayerTests : RigTest
         Archive archive = Johnny.GetComponent<Archive>();
         archive.addSound = new AudioClip { length = 1 };
         archive.tex = new Texture { name = "new item" };
+        archive.itemHeight = 30;
         Item letter = Make("Letter").AddComponent<Item>();
         archive.AddToArchive(letter);
         archive.AddToArchive(letter);
@@ -189,6 +190,7 @@ public class PlayerTests : RigTest
         Player.rigidbody.velocity = Vector3.zero;
         Step(3);
         Assert.Equal(0, Player.transform.position.z);
+        Assert.Equal(0, GUI.drawnRects[GUI.drawnTextures.IndexOf(archive.tex)].y);
         Input.SetButton("Pause", false);
         Input.SetButton("Pause", true);
         Step(3);
