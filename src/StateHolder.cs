@@ -79,7 +79,7 @@ public class StateHolder : MonoBehaviour
 	{
 		StateGroup foundGroup = stateGroups.Find(x => x.title==groupName);
 		if(foundGroup!=null)
-			foundGroup.stateMembers.ForEach(x=>stateDict[x].Value=value);
+			foundGroup.stateMembers.ForEach(x=>SetValue(x, value));
 		else
             Debug.LogError("Couldn't find a state group with the name: " + groupName);
 	}
