@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 
-// The start: does the engine's part. It builds one scene in code as the scripts expect it loaded,
+// The example: does the engine's part. It builds one scene in code as the scripts expect it loaded,
 // steps the frame loop while feeding what a player does, and prints the scripts' log beside what
 // it sees happen.
 static class Program
