@@ -186,7 +186,10 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static readonly System.Random generator = new System.Random(0);
+        private static System.Random generator = new System.Random(0);
+
+        // The host may start the sequence over.
+        public static int seed { set { generator = new System.Random(value); } }
 
         public static float value { get { return (float)generator.NextDouble(); } }
         public static float Range(float min, float max) { return min + (max - min) * value; }

@@ -88,6 +88,7 @@ public abstract class RigTest : IDisposable
         foreach (string axis in new[] { "Horizontal", "Vertical", "Mouse X", "Mouse Y" }) Input.SetAxis(axis, 0);
         foreach (string button in new[] { "PickUp", "Rotate", "Flashlight", "Pause" }) Input.SetButton(button, false);
         Step();
+        UnityEngine.Random.seed = 0;
         Player.transform.position = new Vector3(0, 1, 0);
         foreach (Transform t in Player.GetComponentsInChildren<Transform>()) t.localRotation = Quaternion.identity;
         Player.rigidbody.velocity = Player.rigidbody.angularVelocity = Vector3.zero;
