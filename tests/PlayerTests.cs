@@ -21,7 +21,7 @@ public class PlayerTests : RigTest
     }
 
     [Fact]
-    public void J24_CursorFollowsTheMouseStaysOnScreenAndCanBeLocked()
+    public void CursorFollowsTheMouseStaysOnScreenAndCanBeLocked()
     {
         Screen.lockCursor = false;
         Input.SetAxis("Mouse X", 1);
@@ -44,7 +44,7 @@ public class PlayerTests : RigTest
     }
 
     [Fact]
-    public void J25_WalkerMovesThePlayerWhileItHasControlAndAimTogglesTheFlashlight()
+    public void WalkerMovesThePlayerWhileItHasControlAndAimTogglesTheFlashlight()
     {
         FPSWalker walker = Helper.COMPONENTS_Walker;
         Input.SetAxis("Vertical", 1);
@@ -81,7 +81,7 @@ public class PlayerTests : RigTest
     }
 
     [Fact]
-    public void J26_PlayerGrabsLiftsSpinsAndThrowsALightItem()
+    public void PlayerGrabsLiftsSpinsAndThrowsALightItem()
     {
         GameObject book = Prop("Book", new Vector3(0, 1.6f, 0.8f));
         Item item = book.AddComponent<Item>();
@@ -167,7 +167,7 @@ public class PlayerTests : RigTest
     }
 
     [Fact]
-    public void J27_ArchiveKeepsItemsOnceAndPauseTakesControl()
+    public void ArchiveKeepsItemsOnceAndPauseTakesControl()
     {
         Archive archive = Johnny.GetComponent<Archive>();
         archive.addSound = new AudioClip { length = 1 };
@@ -198,7 +198,7 @@ public class PlayerTests : RigTest
     }
 
     [Fact]
-    public void J28_PickUpDrawsTheObjectInThenDestroysItAndSendsEvent()
+    public void PickUpDrawsTheObjectInThenDestroysItAndSendsEvent()
     {
         GameObject key = Prop("Key", new Vector3(0, 1.6f, 2));
         Recorder recorder = key.AddComponent<Recorder>();
@@ -216,7 +216,7 @@ public class PlayerTests : RigTest
     }
 
     [Fact]
-    public void J29_StereoStartsTheFirstSongOnBothSpeakersOrStops()
+    public void StereoStartsTheFirstSongOnBothSpeakersOrStops()
     {
         var stereo = Make("Stereo").AddComponent<Stereo>();
         stereo.leftSpeaker = Make("Left").AddComponent<AudioSource>();
@@ -229,7 +229,7 @@ public class PlayerTests : RigTest
     }
 
     [Fact]
-    public void J30_PianoKeysPlaySemitonesAndSinkWhilePressed()
+    public void PianoKeysPlaySemitonesAndSinkWhilePressed()
     {
         var piano = Make("Piano").AddComponent<Piano>();
         piano.pianoSound = new AudioClip { length = 1 };
@@ -253,7 +253,7 @@ public class PlayerTests : RigTest
     }
 
     [Fact]
-    public void J31_ABreakableBreaksOnAHardHitAndTheBankSpillsItsContents()
+    public void ABreakableBreaksOnAHardHitAndTheBankSpillsItsContents()
     {
         GameObject bank = Prop("Bank", new Vector3(0, 1.6f, 0.8f));
         GameObject coins = Prop("Coins", new Vector3(9, 9, 9));
@@ -282,7 +282,7 @@ public class PlayerTests : RigTest
     }
 
     [Fact]
-    public void J32_SmallBehavioursFollowSpinHideFlickerAndWave()
+    public void SmallBehavioursFollowSpinHideFlickerAndWave()
     {
         var follow = Make("Lantern").AddComponent<FollowPlayer>();
         follow.localOffset = new Vector3(0, 0, 1);
@@ -314,7 +314,7 @@ public class PlayerTests : RigTest
     }
 
     [Fact]
-    public void J40_ItemFindsItsPrimaryBodyPoseJointsShadowsAndVisibility()
+    public void ItemFindsItsPrimaryBodyPoseJointsShadowsAndVisibility()
     {
         GameObject set = Make("Chess set", new Vector3(0, 1.6f, 3));
         foreach (float mass in new[] { 2f, 3f })

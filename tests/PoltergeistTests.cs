@@ -12,7 +12,7 @@ public class PoltergeistTests : RigTest
     }
 
     [Fact]
-    public void J36_AngerRisesWithMistakesAndErupts()
+    public void AngerRisesWithMistakesAndErupts()
     {
         Recorder recorder = Rosalie.gameObject.AddComponent<Recorder>();
         Haunted mirror = Make("Mirror", new Vector3(0, 1, 40)).AddComponent<Haunted>();
@@ -113,7 +113,7 @@ public class PoltergeistTests : RigTest
     }
 
     [Fact]
-    public void J37_HauntedReportsWhileCloseGlowsAndForgivesWhenCalm()
+    public void HauntedReportsWhileCloseGlowsAndForgivesWhenCalm()
     {
         Haunted doll = Make("Doll", new Vector3(0, 1, 2)).AddComponent<Haunted>();
         doll.reactsToBeingClose = true;
@@ -159,7 +159,7 @@ public class PoltergeistTests : RigTest
     }
 
     [Fact]
-    public void J38_LiftsRaiseBodiesInsideTheirTrigger()
+    public void LiftsRaiseBodiesInsideTheirTrigger()
     {
         var lift = Make("Lift", new Vector3(0, 5, 0)).AddComponent<PoltergeistLift>();
         lift.liftPower = 10;
@@ -197,7 +197,7 @@ public class PoltergeistTests : RigTest
     }
 
     [Fact]
-    public void J39_PossessionMovesBetweenPropsAndRackets()
+    public void PossessionMovesBetweenPropsAndRackets()
     {
         GameObject a = Make("A", new Vector3(0, 1, 5)), b = Make("B", new Vector3(3, 1, 5));
         a.tag = b.tag = "PoltergeistPossess";

@@ -31,7 +31,7 @@ public class ResponderTests : RigTest
     }
 
     [Fact]
-    public void J9_BlackoutPutsTheFarthestLightOutFirstThenShowsTheFlashlight()
+    public void BlackoutPutsTheFarthestLightOutFirstThenShowsTheFlashlight()
     {
         LightSwitch near = Switch("Near", new Vector3(0, 1, 2)), far = Switch("Far", new Vector3(0, 1, 9));
         var blackout = Make("Blackout").AddComponent<Blackout>();
@@ -60,7 +60,7 @@ public class ResponderTests : RigTest
     }
 
     [Fact]
-    public void J10_FlashlightIsDisabledForAWhileOrToggledForGood()
+    public void FlashlightIsDisabledForAWhileOrToggledForGood()
     {
         Aim aim = Helper.COMPONENTS_Aim;
         aim.wantsToBeEnabled = aim.light.enabled = true;
@@ -82,7 +82,7 @@ public class ResponderTests : RigTest
     }
 
     [Fact]
-    public void J11_DoorOpenerUnlocksAndOpensOrLocksAndCloses()
+    public void DoorOpenerUnlocksAndOpensOrLocksAndCloses()
     {
         Door door = MakeDoor(5);
         door.GetComponentInChildren<HingeJoint>().limits = new JointLimits { max = -90 };
@@ -108,7 +108,7 @@ public class ResponderTests : RigTest
     }
 
     [Fact]
-    public void J12_GrabbingTheDoorOpensItAndReleasingItShutClosesIt()
+    public void GrabbingTheDoorOpensItAndReleasingItShutClosesIt()
     {
         var weather = Weather();
         Door door = MakeDoor();
@@ -154,7 +154,7 @@ public class ResponderTests : RigTest
     }
 
     [Fact]
-    public void J13_EnableGameObjectSwitchesItsTarget()
+    public void EnableGameObjectSwitchesItsTarget()
     {
         var enable = Make("Switcher").AddComponent<EnableGameObject>();
         enable.gameObject = Make("Ghost");
@@ -167,7 +167,7 @@ public class ResponderTests : RigTest
     }
 
     [Fact]
-    public void J14_FogFadeOutFadesThenGivesControlBack()
+    public void FogFadeOutFadesThenGivesControlBack()
     {
         var fade = Make("Fade").AddComponent<FogFadeOut>();
         fade.fogStartDistance = new AnimationCurve(new Keyframe(0, 10), new Keyframe(0.2f, 20));
@@ -191,7 +191,7 @@ public class ResponderTests : RigTest
     }
 
     [Fact]
-    public void J15_LightningFlashesAlongTheCurveThenThunders()
+    public void LightningFlashesAlongTheCurveThenThunders()
     {
         var weather = Weather();
         weather.clear.ambientColor = new Color(0.1f, 0.1f, 0.1f);
@@ -222,7 +222,7 @@ public class ResponderTests : RigTest
     }
 
     [Fact]
-    public void J16_PlaySoundComponentsPlayAtTheirPosition()
+    public void PlaySoundComponentsPlayAtTheirPosition()
     {
         var clip = Make("Clip").AddComponent<PlaySoundClip>();
         clip.soundClip = new AudioClip { length = 1 };
@@ -246,7 +246,7 @@ public class ResponderTests : RigTest
     }
 
     [Fact]
-    public void J17_PushDownStairsTakesControlThenPushes()
+    public void PushDownStairsTakesControlThenPushes()
     {
         var push = Make("Stairs").AddComponent<PushDownStairs>();
         push.force = new Vector3(0, 0, 50);
@@ -264,7 +264,7 @@ public class ResponderTests : RigTest
     }
 
     [Fact]
-    public void J18_RemoveJointDestroysOneOrAllJointsAfterTheDelay()
+    public void RemoveJointDestroysOneOrAllJointsAfterTheDelay()
     {
         GameObject chandelier = Make("Chandelier");
         var remove = chandelier.AddComponent<RemoveJoint>();
@@ -286,7 +286,7 @@ public class ResponderTests : RigTest
     }
 
     [Fact]
-    public void J19_LightSwitchTogglesItsLightsStateAndTarget()
+    public void LightSwitchTogglesItsLightsStateAndTarget()
     {
         LightSwitch lightSwitch = Switch("Switch", new Vector3(0, 1, 3));
         lightSwitch.switchRotate = 20;
@@ -338,7 +338,7 @@ public class ResponderTests : RigTest
     }
 
     [Fact]
-    public void J20_SetWeatherFadesToTheWeatherAndSwapsTheSkybox()
+    public void SetWeatherFadesToTheWeatherAndSwapsTheSkybox()
     {
         var weather = Weather();
         weather.rainy.directionalColor = new Color(0.2f, 0.3f, 0.4f);
@@ -368,7 +368,7 @@ public class ResponderTests : RigTest
     }
 
     [Fact]
-    public void J21_StartAnimationPlaysTheClipAtItsSpeedUnlessPlaying()
+    public void StartAnimationPlaysTheClipAtItsSpeedUnlessPlaying()
     {
         Animation target = Make("Clock").AddComponent<Animation>();
         var start = target.gameObject.AddComponent<StartAnimation>();
@@ -384,7 +384,7 @@ public class ResponderTests : RigTest
     }
 
     [Fact]
-    public void J22_FlashbackAdoptsAndResetsThingsAndPlays()
+    public void FlashbackAdoptsAndResetsThingsAndPlays()
     {
         GameObject chair = Prop("Chair", new Vector3(1, 0, 1));
         GameObject room = Make("Room");
@@ -443,7 +443,7 @@ public class ResponderTests : RigTest
 public class SceneChangeTests : RigTest
 {
     [Fact]
-    public void J23_AHardEnoughImpactChangesTheScene()
+    public void AHardEnoughImpactChangesTheScene()
     {
         var death = Make("Chandelier").AddComponent<Death>();
         death.deathImpactMagnitude = 10;

@@ -18,7 +18,7 @@ public class SoundTests : RigTest
     }
 
     [Fact]
-    public void J33_AnItemCollisionPlaysEachSidesClipForTheForce()
+    public void AnItemCollisionPlaysEachSidesClipForTheForce()
     {
         Audio.Reset();
         AudioCollisionGroup wood = Audio.collisionGroups["Wood"];
@@ -129,7 +129,7 @@ public class SoundTests : RigTest
     }
 
     [Fact]
-    public void J34_SFXMasterPlaysClipsAndPrefabsAndCleansUp()
+    public void SFXMasterPlaysClipsAndPrefabsAndCleansUp()
     {
         var clip = new AudioClip { length = 0.1f };
         SFXMaster.Create(clip, new Vector3(1, 2, 3), 0.5f, 2);
@@ -183,7 +183,7 @@ public class SoundTests : RigTest
     }
 
     [Fact]
-    public void J35_DialoguePrompterLoadsPlaysAndUnloads()
+    public void DialoguePrompterLoadsPlaysAndUnloads()
     {
         string data = Path.Combine(Path.GetTempPath(), "dialogue-" + Guid.NewGuid());
         Directory.CreateDirectory(Path.Combine(data, "Resources", "Voices"));

@@ -12,7 +12,7 @@ public class TriggerTests : RigTest
     }
 
     [Fact]
-    public void J1_AreaCountersSendEventAtEachTargetThenStop()
+    public void AreaCountersSendEventAtEachTargetThenStop()
     {
         Recorder events;
         var enter = Trigger<AreaCounterEnter>(out events);
@@ -47,7 +47,7 @@ public class TriggerTests : RigTest
     }
 
     [Fact]
-    public void J2_AreaCounterStayAddsSecondsAndPausesAtTarget()
+    public void AreaCounterStayAddsSecondsAndPausesAtTarget()
     {
         Recorder events;
         var stay = Trigger<AreaCounterStay>(out events);
@@ -66,7 +66,7 @@ public class TriggerTests : RigTest
     }
 
     [Fact]
-    public void J3_AreaOneShotsFireOnce()
+    public void AreaOneShotsFireOnce()
     {
         Recorder events;
         var enter = Trigger<AreaOneShotEnter>(out events);
@@ -81,7 +81,7 @@ public class TriggerTests : RigTest
     }
 
     [Fact]
-    public void J4_AimSendsLookMessagesToTheCounters()
+    public void AimSendsLookMessagesToTheCounters()
     {
         GameObject target = Make("Painting", new Vector3(0, 1.6f, 3));
         target.AddComponent<BoxCollider>();
@@ -110,7 +110,7 @@ public class TriggerTests : RigTest
     }
 
     [Fact]
-    public void J5_StateCheckerHoldsTriggersBackOutsideMinAndMax()
+    public void StateCheckerHoldsTriggersBackOutsideMinAndMax()
     {
         Recorder events;
         var counter = Trigger<AreaCounterEnter>(out events);
@@ -128,7 +128,7 @@ public class TriggerTests : RigTest
     }
 
     [Fact]
-    public void J6_StateHolderReadsAndWritesByTitle()
+    public void StateHolderReadsAndWritesByTitle()
     {
         var holder = Make("Holder").AddComponent<StateHolder>();
         foreach (string title in new[] { "Count", "Lit" })
@@ -162,7 +162,7 @@ public class TriggerTests : RigTest
     }
 
     [Fact]
-    public void J7_CorrectPositionReportsOnceInPlaceAndOnceOnLeaving()
+    public void CorrectPositionReportsOnceInPlaceAndOnceOnLeaving()
     {
         GameObject vase = Prop("Vase", new Vector3(2.3f, 0.5f, -6));
         vase.transform.rotation = Quaternion.Euler(0, 90, 0);
@@ -185,7 +185,7 @@ public class TriggerTests : RigTest
     }
 
     [Fact]
-    public void J8_EventCounterListenerFinishesOnceTheRulesHold()
+    public void EventCounterListenerFinishesOnceTheRulesHold()
     {
         GameObject a = Prop("A", new Vector3(3, 0, 0)), b = Prop("B", new Vector3(9, 0, 0)), c = Make("C");
         foreach (GameObject item in new[] { a, b })
