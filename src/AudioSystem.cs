@@ -353,12 +353,12 @@ public class AudioSystem : MonoBehaviour
         // Items referring to the material are cleared first, so they do not look up a group that
         // is about to disappear.
         var items = FindObjectsOfType(typeof (Item));
-        foreach (var item in items)
+        foreach (Item item in items)
         {
-            if (((Item) item).customMaterial == name)
+            if (item.customMaterial == name)
             {
-                ((Item) item).useCustomMaterial = false;
-                ((Item) item).customMaterial = string.Empty;
+                item.useCustomMaterial = false;
+                item.customMaterial = string.Empty;
             }
         }
 

@@ -301,7 +301,7 @@ public class DragRigidbody : MonoBehaviour {
 
 			if(isRotating) {
 				// Figure out the rotation magnitude of mouse and keys
-				mouseRotation = ((Vector2)InputHandler.DeltaActualMousePosition * mouseRotateSpeed * Time.fixedDeltaTime);
+				mouseRotation = InputHandler.DeltaActualMousePosition * mouseRotateSpeed * Time.fixedDeltaTime;
 				
 				if(rotateAroundCenter) {
 					grabbedObject.transform.RotateAround(grabbedObject.worldCenterOfMass, Camera.main.transform.right, mouseRotation.y);

@@ -70,7 +70,7 @@ public class Item : MonoBehaviour
 				{
 					if (primaryRigidbody == null || item.mass > primaryRigidbody.mass)
 					{
-						primaryRigidbody = item as Rigidbody;			
+						primaryRigidbody = item;			
 					}
 				}
 			}
