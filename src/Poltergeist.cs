@@ -194,7 +194,6 @@ public class Poltergeist : MonoBehaviour
 			
 			while (cleanupsSinceLastListUpdate<cleanupsPerListUpdate) {
 				cleanupsSinceLastListUpdate++;
-				var cleanable = new List<Item> ();
 				foreach (Item i in lostItems) {
 					if (!i.IsVisible () && Vector3.Distance (i.primaryRigidbody.transform.position,player.position) > tidyMinDistance && !i.resistReset) {
 						visiProbe.transform.position = i.originalPosition;
