@@ -36,8 +36,8 @@ public class Poltergeist : MonoBehaviour
 	public List<Transform> angryParts;
 	public AnimationCurve sound1Volume, sound1Pitch, sound2Volume, sound2Pitch, angerActionRate,
 		angerBumpPower, angerFlickerChance, angerShader;
-	private GlobalFog playerShader;
-	private Vignetting playerShader2;
+	private GlobalFog playerFog;
+	private Vignetting playerVignetting;
 	/// <summary>
 	/// TidyUp rebuilds its list of displaced items after this many cleanup passes.
 	/// </summary>
@@ -87,8 +87,8 @@ public class Poltergeist : MonoBehaviour
 	{
 		StartCoroutine (TidyUp ());
 		player = Helper.OBJECTS_PlayerBody.transform;		
-		playerShader = player.parent.GetComponentInChildren<GlobalFog>();
-		playerShader2 = player.parent.GetComponentInChildren <Vignetting>();
+		playerFog = player.parent.GetComponentInChildren<GlobalFog>();
+		playerVignetting = player.parent.GetComponentInChildren <Vignetting>();
 		originalClip = audio.clip;
 	}
 
@@ -132,9 +132,9 @@ public class Poltergeist : MonoBehaviour
 			isAngry = false;
 			// Lerp with deltaTime eases the effects toward rest rather than cutting them off.
 			audio.volume = Mathf.Lerp (audio.volume, 0, Time.deltaTime);
-			playerShader.startDistance = Mathf.Lerp (playerShader.startDistance, 10, Time.deltaTime);
-			playerShader.globalDensity = Mathf.Lerp (playerShader.globalDensity, 0, Time.deltaTime);
-			playerShader2.intensity = Mathf.Lerp (playerShader2.intensity, 0, Time.deltaTime);
+			playerFog.startDistance = Mathf.Lerp (playerFog.startDistance, 10, Time.deltaTime);
+			playerFog.globalDensity = Mathf.Lerp (playerFog.globalDensity, 0, Time.deltaTime);
+			playerVignetting.intensity = Mathf.Lerp (playerVignetting.intensity, 0, Time.deltaTime);
 
 			if (anger > 0) {
 				anger -= coolSpeed * Time.deltaTime;
@@ -146,9 +146,9 @@ public class Poltergeist : MonoBehaviour
 			audio.volume = Mathf.Lerp (audio.volume, sound1Volume.Evaluate (anger), Time.deltaTime);
 			anger += (Time.deltaTime * increasePower) / secondsToEruption;
 
-			playerShader.globalDensity = Mathf.Lerp (playerShader.globalDensity, .2f, Time.deltaTime);
-			playerShader.startDistance = 4 - (angerShader.Evaluate (anger) * .2f);
-			playerShader2.intensity = angerShader.Evaluate (anger) * .6f;
+			playerFog.globalDensity = Mathf.Lerp (playerFog.globalDensity, .2f, Time.deltaTime);
+			playerFog.startDistance = 4 - (angerShader.Evaluate (anger) * .2f);
+			playerVignetting.intensity = angerShader.Evaluate (anger) * .6f;
 		}
 
 		// Eruption: fires the event once, then resets all anger state so the cycle can build
