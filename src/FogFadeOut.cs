@@ -46,22 +46,22 @@ public class FogFadeOut : MonoBehaviour {
     }
 
     public void End() {
-        FPSWalker npwalk = Helper.OBJECTS_PlayerBody.GetComponent<FPSWalker>(); // get the new man player script
-        npwalk.enabled = true; // told it to move
+        FPSWalker walker = Helper.OBJECTS_PlayerBody.GetComponent<FPSWalker>(); // get the new man player script
+        walker.enabled = true; // told it to move
 
-        PlayerPhysics nw = Helper.COMPONENTS_PlayerPhysics; // find the new manphsyics
-        nw.rigidbody.constraints = RigidbodyConstraints.FreezeRotation; // freeze the rotation in case he just did
+        PlayerPhysics playerPhysics = Helper.COMPONENTS_PlayerPhysics; // find the new manphsyics
+        playerPhysics.rigidbody.constraints = RigidbodyConstraints.FreezeRotation; // freeze the rotation in case he just did
 
-        foreach (Transform t in nw.GetComponentsInChildren<Transform>()) { // go through each of my pieces
+        foreach (Transform t in playerPhysics.GetComponentsInChildren<Transform>()) { // go through each of my pieces
             // Straightens every child, the body included, before the body rotation is set below.
             t.rotation = Quaternion.identity; // make sure they are straight
         }
 
 		// The body faces 90 degrees about the vertical axis; lockBodyRotation then holds it there.
-		nw.rigidbody.rotation = Quaternion.Euler(0,90,0); // baws head straight
+		playerPhysics.rigidbody.rotation = Quaternion.Euler(0,90,0); // baws head straight
 		
-		nw.lockBodyRotation = true;
-		nw.SetupStart();
+		playerPhysics.lockBodyRotation = true;
+		playerPhysics.SetupStart();
 
 
     }
