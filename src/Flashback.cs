@@ -34,16 +34,16 @@ public abstract class Flashback : MonoBehaviour {
         foreach (Transform t in transforms) { // this goes through list of all transforms that are selected
 
             Transform p = t;
-            bool settings = false;
+            bool foundRigidbody = false;
 			
             while (p.parent != null) {
 				if (p.rigidbody) {
-					settings = true;
+					foundRigidbody = true;
 					break;
 				}
                 p = p.parent;
             }
-            if (settings || !rigidsOnly) { // scripts now remove reset objects without rigidbody parents
+            if (foundRigidbody || !rigidsOnly) { // scripts now remove reset objects without rigidbody parents
 
                 // Only entries present before this call can be found here, because the new entry
                 // is added after the scan.
