@@ -91,7 +91,7 @@ public class DragRigidbody : MonoBehaviour {
 	private float carryingPower;
 	private Transform player;
 	private Collider selectedCollider;
-	private CollisionCounter grabbedObjectCollider;
+	private CollisionCounter grabbedObjectCounter;
 	[System.NonSerialized] public bool grabbedCloth;
 	private WaitForFixedUpdate wait = new WaitForFixedUpdate();
 
@@ -173,7 +173,7 @@ public class DragRigidbody : MonoBehaviour {
 		lastRotation = grabbedObject.rotation;
 		diffRotation = grabbedObject.transform.forward + transform.forward;
 		// A counter is added per grab and destroyed in ResetGrabbedObject.
-		grabbedObjectCollider = grabbedObject.gameObject.AddComponent(typeof(CollisionCounter)) as CollisionCounter;
+		grabbedObjectCounter = grabbedObject.gameObject.AddComponent(typeof(CollisionCounter)) as CollisionCounter;
 		isGrabbing = true;
 
 		Item itemGrabbed = DetermineGrabbedItem();
@@ -442,8 +442,8 @@ public class DragRigidbody : MonoBehaviour {
 		// This must run before grabbedObject is nulled, since GrabbedPointWorld reads it.
 		InputHandler.SetMousePosition(Camera.main.WorldToScreenPoint(GrabbedPointWorld));
 		// Fix field again, then release control.
-		Destroy(grabbedObjectCollider);
-		grabbedObjectCollider = null;
+		Destroy(grabbedObjectCounter);
+		grabbedObjectCounter = null;
 		grabbedObject = null;
 		isGrabbing = isRotating = grabbedCloth = false;
 		InputHandler.LockMouse(false);
